@@ -1,0 +1,48 @@
+namespace Facebook.Unity
+{
+    /// <summary>
+    /// T must implement IResult, so every callback can read Error and Cancelled.
+    /// </summary>
+    public delegate void FacebookDelegate<T>(T result) where T : IResult;
+
+    /// <summary>
+    /// The argument tells whether the Unity view is currently shown.
+    /// </summary>
+    public delegate void HideUnityDelegate(bool isUnityShown);
+
+    public delegate void InitDelegate();
+
+    /// <summary>
+    /// Unknown is zero, so an unset platform value reads as Unknown.
+    /// </summary>
+    public enum FacebookUnityPlatform
+    {
+        Unknown = 0,
+        Android = 1,
+        IOS = 2,
+        WebGL = 3,
+        WebPlayer = 4,
+    }
+
+    public enum HttpMethod
+    {
+        GET = 0,
+        POST = 1,
+        DELETE = 2,
+    }
+
+    public enum OGActionType
+    {
+        SEND = 0,
+        ASKFOR = 1,
+        TURN = 2,
+    }
+
+    public enum ShareDialogMode
+    {
+        AUTOMATIC = 0,
+        NATIVE = 1,
+        WEB = 2,
+        FEED = 3,
+    }
+}

@@ -1,0 +1,15 @@
+namespace GoogleMobileAds.Api
+{
+    /// <summary>
+    /// Screen anchor for a banner, passed to CreateBannerView as its position.
+    /// </summary>
+    public enum AdPosition
+    {
+        Top = 0,
+        Bottom = 1,
+        TopLeft = 2,
+        TopRight = 3,
+        BottomLeft = 4,
+        BottomRight = 5,
+    }
+}

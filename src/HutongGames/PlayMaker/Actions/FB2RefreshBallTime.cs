@@ -1,0 +1,39 @@
+using System;
+using UnityEngine;
+using DMSimpleJSON;
+
+namespace HutongGames.PlayMaker.Actions
+{
+	/// <summary>
+	/// Stores the seconds elapsed since the saved "ballTimeCounter", measured against the current
+	/// tick clock. For example, now 1000 s and counter 940 gives 60.
+	/// </summary>
+	[ActionCategory ("FB2")]
+	public class FB2RefreshBallTime : FsmStateAction
+	{
+		[RequiredField]
+		public FsmString nodeJs;
+		
+		[RequiredField]
+		[UIHint(UIHint.Variable)]
+		public FsmInt store;
+		
+		public override void Reset()
+		{
+			nodeJs = null;
+			store = null;
+		}
+		
+		public override void OnEnter()
+		{
+			JSONClass node = nodeJs.Value.GetJsonFromKey(Fsm) as JSONClass;
+			// store is left unchanged when the counter is absent. A node that is not a JSON object
+			// makes node null here.
+			if (node.ContainsKey("ballTimeCounter")) {
+				int counter = node["ballTimeCounter"].AsInt;
+				store.Value = (int)TimeSpan.FromTicks(GetTimeForTotalSecond.GetCurrentTimeTick()).TotalSeconds - counter;
+			}
+			Finish();
+		}
+	}
+}

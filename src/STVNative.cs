@@ -1,0 +1,4 @@
+/// <summary>
+/// Empty MonoBehaviour with no members.
+/// </summary>
+public class STVNative : UnityEngine.MonoBehaviour {}
