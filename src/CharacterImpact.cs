@@ -1,5 +1,5 @@
 using UnityEngine;
-using DMDelagate;
+using static DMDelagate;
 
 //スローカメラ
 public class CharacterImpact : MonoBehaviour

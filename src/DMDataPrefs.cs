@@ -4,7 +4,7 @@ DMDataPrefs クラス
 */
 using UnityEngine;
 using System.Text;
-using SimpleJSON;
+using DMSimpleJSON;
 
 /// <summary>
 /// PlayerPrefs-style storage in a JSON file in persistent data, loaded on first access and written

@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 
 using DMSimpleJSON;
-using DMDelagate;
+using static DMDelagate;
 
 public class DMPatchManager : MonoBehaviour
 {

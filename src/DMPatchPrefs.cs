@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using SimpleJSON;
+using DMSimpleJSON;
 
 public class DMPatchPrefs
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using DMSimpleJSON;
-using DMDelagate;
+using static DMDelagate;
 /// <summary>
 /// Forwards native room callbacks to a PlayMaker FSM, storing each payload at storeResult before
 /// raising the event.

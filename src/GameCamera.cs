@@ -1,5 +1,5 @@
 using UnityEngine;
-using DMDelagate;
+using static DMDelagate;
 /// <summary>
 /// Main game camera; a child camera mirrors its field of view and pose while this component is
 /// enabled.

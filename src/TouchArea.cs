@@ -1,5 +1,5 @@
 using UnityEngine;
-using DMDelagate;
+using static DMDelagate;
 
 
 public class TouchArea:MonoBehaviour

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using DMDelagate;
+using static DMDelagate;
 public class UIPopup_base : MonoBehaviour {
 	public string ani_show="UIPop_NoticeShow";
 	public string ani_hide="UIPop_NoticeHide";

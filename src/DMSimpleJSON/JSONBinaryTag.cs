@@ -1,0 +1,14 @@
+namespace DMSimpleJSON
+{
+	// Type tags written by Serialize in front of each node.
+	public enum JSONBinaryTag
+	{
+		Array = 1,
+		Class = 2,
+		Value = 3,
+		IntValue = 4,
+		DoubleValue = 5,
+		BoolValue = 6,
+		FloatValue = 7,
+	}
+}
