@@ -24,7 +24,7 @@ public class AiP2P : MonoBehaviour
     string lastCode = "Player";
     public void SendPitching()
     {
-        Play otherPlay = Play.enemy;
+        PlayerData otherPlay = PlayerData.enemy;
         JSONClass pitching = otherPlay.GetSkills();
         JSONNode send = JSONNode.Parse(DMGoogleP2P.MakeData(lastCode, "ppPitching"));
         // Draws skill keys until one is a pitching skill, so the enemy's skills need at least one.
@@ -39,7 +39,7 @@ public class AiP2P : MonoBehaviour
         send["skillName"] = skillName;
         // A skill of 98 gives a weight of about 0.99.
         send["skillWeight"].AsFloat = otherPlay.GetSkill(skillName) / 99.0f;
-        float ballSizeHalf = otherPlay.GetStatValue(Play.eStat.pitch, "diameter") * 0.5f;
+        float ballSizeHalf = otherPlay.GetStat(PlayerData.eStat.pitch, "diameter") * 0.5f;
 
         Vector2 strikeHalf = StrikeZone.instance.strikeZone * 0.5f;
         // Shrinking the half-zone by the ball radius leaves room for the extra offset, scaled by
@@ -117,12 +117,12 @@ public class AiP2P : MonoBehaviour
             yRatio += yRatio < 0 ? -1 : 1;
             IsSwing = Random.Range(0, 100) < SwingRole;
         }
-        Play play = Play.enemy;
+        PlayerData play = PlayerData.enemy;
         JSONNode send = JSONNode.Parse(DMGoogleP2P.MakeData(lastCode, "ppBatting"));
         if (IsSwing) {
-            TouchArea.instance.BatToTarget(throwBall, play.GetStatValue(Play.eStat.impact, "diameter") * 0.5f);
+            TouchArea.instance.BatToTarget(throwBall, play.GetStat(PlayerData.eStat.impact, "diameter") * 0.5f);
 
-            float battingSpeed = play.GetStatValue(Play.eStat.impact, "speed");
+            float battingSpeed = play.GetStat(PlayerData.eStat.impact, "speed");
             float impactTime = Batting.instance.GetBattingImpactTime(battingSpeed);
             CapsuleCollider batCapsule = TouchArea.instance.batTM.GetComponentInChildren<CapsuleCollider>();
             bool IsEnd = false;

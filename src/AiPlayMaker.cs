@@ -93,7 +93,7 @@ public class AiPlayMaker : MonoBehaviour {
 	}
 
 	public void RandomPitchingPosition( JSONNode json ) {
-		Play PlayerB = Play.enemy;
+		PlayerData PlayerB = PlayerData.enemy;
 
 		Vector2 coor = DMData.toVector2( StrikeZone.instance.transform.position );
 		Vector2 rectZone = StrikeZone.instance.strikeZone * 0.5f;
@@ -127,7 +127,7 @@ public class AiPlayMaker : MonoBehaviour {
 		}else{
 			// For a strike, shrink the zone by the ball radius before choosing a point inside it,
 			// then add jitter of up to that radius.
-			float ballRadius = PlayerB.GetStatValue( Play.eStat.pitch , "diameter" ) * 0.5f;
+			float ballRadius = PlayerB.GetStat( PlayerData.eStat.pitch , "diameter" ) * 0.5f;
 			rectZone.x -= ballRadius;
 			rectZone.y -= ballRadius;
 
@@ -159,15 +159,15 @@ public class AiPlayMaker : MonoBehaviour {
 		_BallThrow throwBall = pitchingProcess.ball.ballThrow;
 		while( !throwBall.IsThrowActive ) yield return null;
 
-		Play PlayerB = Play.enemy;
-		float ImpactDiameter = 1f + Play.user.GetStatValue( Play.eStat.pitch , "impactDiameter" ) * Tables.rootJson[ "game" ][ "impactDiameter" ].AsFloat;
+		PlayerData PlayerB = PlayerData.enemy;
+		float ImpactDiameter = 1f + PlayerData.user.GetStat( PlayerData.eStat.pitch , "impactDiameter" ) * Tables.rootJson[ "game" ][ "impactDiameter" ].AsFloat;
 		// A whiff uses ±1.1, outside the ±0.7 range used for the other cases.
 		float yRatio = IsWhiff ? (Random.Range(0 , 2) == 0 ?1.1f : -1.1f ) : Random.Range( -0.7f , 0.7f );
 
 		if( IsSwing ) {
-			float zoneRadius = PlayerB.GetStatValue( Play.eStat.impact , "diameter" ) * ImpactDiameter;
+			float zoneRadius = PlayerB.GetStat( PlayerData.eStat.impact , "diameter" ) * ImpactDiameter;
 			TouchArea.instance.BatToTarget( throwBall , zoneRadius * 0.5f );
-			float battingSpeed = PlayerB.GetStatValue( Play.eStat.impact , "speed" );
+			float battingSpeed = PlayerB.GetStat( PlayerData.eStat.impact , "speed" );
 			float impactTime = Batting.instance.GetBattingImpactTime( battingSpeed );
 
 			CapsuleCollider batCapsule = TouchArea.instance.batTM.GetComponentInChildren<CapsuleCollider>();

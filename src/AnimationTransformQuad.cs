@@ -21,7 +21,7 @@ public class AnimationTransformQuad
         // each axis by the bounds on that side.
         Vector2 center = coors[4];
         targetCoor -= center;
-        Vector2 am = DMPhysics.LimitRect(targetCoor, boundMin, boundMax);
+        Vector2 am = DMPhysics.LimitRect(targetCoor, (Vector2)boundMin, (Vector2)boundMax);
         am.x /= (am.x < 0) ? -boundMin.x : boundMax.x;
         am.y /= (am.y < 0) ? -boundMin.y : boundMax.y;
         return am;

@@ -124,7 +124,7 @@ public class Athlete : MonoBehaviour {
             DMScene.DestroyOnScene(chaObj);
         }
 
-        GameObject newCha = Character.LoadCharacterFromID(chaID, batID, new DMInstantiate());
+        GameObject newCha = Character.LoadCharacterFromID(chaID, batID, new DMInstantiate(), null);
         SetCharacter(newCha);
         SetAthletePosCtrl();
 

@@ -147,6 +147,6 @@ public class Catching : MonoBehaviour {
     }
 
     void SendNotSwing() {
-        Impact.instance.SendEvent("notSwing");
+        Impact.instance.SendEvent("notSwing", null);
     }
 }

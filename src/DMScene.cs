@@ -32,7 +32,7 @@ public class DMScene : MonoBehaviour {
 
 		Debug.Log("LoadScene:" + path);
 		DMAssetManager assetMng = DMAssetManager.instance;
-		DMSimpleJSON.JSONClass json = assetMng.LoadAssetJson(assetMng.GetAssetGUID(path));
+		DMSimpleJSON.JSONClass json = assetMng.LoadAssetJson(assetMng.GetAssetGUID(path)) as DMSimpleJSON.JSONClass;
 		StartCoroutine(LoadSceneIm(json, checkInScene));
 		Debug.Log("LoadEnd:" + path);
 	}

@@ -106,7 +106,7 @@ public class FallowBat : MonoBehaviour
 
 		isInit = true;
 
-		float battingImpactTime = Batting.instance.GetBattingImpactTime(Play.hitter.GetStatValue(Play.eStat.impact, "speed"));
+		float battingImpactTime = Batting.instance.GetBattingImpactTime(PlayerData.hitter.GetStat(PlayerData.eStat.impact, "speed"));
 		// Z where the bat should meet the ball: start Z minus distance covered during the swing
 		// time. E.g. start 18, 20 per second, 0.3 s gives 12.
 		ballImpactDistance = _BallThrow.curBall.startCoor - (_BallThrow.curBall.secondToMove * battingImpactTime);

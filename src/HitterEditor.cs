@@ -46,7 +46,7 @@ public class HitterEditor : MonoBehaviour
 		TouchArea.instance.actCallback = ()=>
 		{
 			TouchArea.instance.Swing(battingSpeed);
-			GameObject.Find("/Hitter").GetComponentInChildren<CharacterImpact>().WaitImpact();
+			GameObject.Find("/Hitter").GetComponentInChildren<CharacterImpact>().WaitImpact(null, false, 1f, false);
 		};
 
 		if(TouchArea.instance != controlZone.GetComponentInChildren<TouchArea>())
@@ -122,9 +122,9 @@ public class HitterEditor : MonoBehaviour
 								_BALL.callbackState += UpdateBall;
 
 								_BALL.Throw(_BallData.instance.GetSkill(ballSkill), ballSkillWeight, ballSpeedKM);
-								_BALL.ballThrow.Throw(_BALL.transform, pitching.ballEquip);
+								_BALL.ballThrow.Throw(_BALL.transform, pitching.ballEquip, 1f);
 
-								TouchArea.instance.BatToTarget(_BALL.ballThrow);
+								TouchArea.instance.BatToTarget(_BALL.ballThrow, 0f);
 							}
 							break;
 							case Pitcher.eState.EndMotion:

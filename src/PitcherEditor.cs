@@ -63,7 +63,7 @@ public class PitcherEditor : MonoBehaviour
 						_BALL.callbackState += UpdateBall;
 
 						_BALL.Throw(skillName, skillWeight);
-						_BALL.ballThrow.Throw(_BALL.transform, pitching.ballEquip);
+						_BALL.ballThrow.Throw(_BALL.transform, pitching.ballEquip, 1f);
 					}
 					break;
 

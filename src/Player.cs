@@ -115,10 +115,10 @@ public class Player : MonoBehaviour {
 		if ( Tables.instance.GetSkill (skillName, Tables.eSkillType.pitching) != null)
 		{
 			// Pitching skills are scaled by their level over 98, so level 49 gives 0.5.
-			athlete.SetSkillWeight (Play.user.GetSkill (skillName) / 98f);
+			athlete.SetSkillWeight (PlayerData.user.GetSkill (skillName) / 98f);
 		}else{
 			// Non-pitching skills are scaled by their level over the number of upgrade steps.
-			float weight = Play.user.GetSkills()[skillName].AsFloat / Tables.instance.upgradeJson["skillUpgrade"].Count;
+			float weight = PlayerData.user.GetSkills()[skillName].AsFloat / Tables.instance.upgradeJson["skillUpgrade"].Count;
 			athlete.SetSkillWeight(weight);
 		}
 	}
@@ -215,7 +215,7 @@ public class Player : MonoBehaviour {
 	void Swing (){	
 		// Records whether the swing began after the pitcher's windup was seen.
 		IsSwingAfterWindUp = IsWindUp;
-		float animSpeed	   = GetStat(Play.eStat.impact, "speed");
+		float animSpeed	   = GetStat(PlayerData.eStat.impact, "speed");
 		TouchArea touchArea    = TouchArea.instance;
 		athlete.WaitToAnim (Hitter.instance.battingHash, () => {
 			athlete.Ready(false);			
@@ -231,7 +231,7 @@ public class Player : MonoBehaviour {
 				// Empty sends nothing to the opponent and returns early.
 				case Hitter.eState.Empty:			
 					Impact.instance.SendExample();			
-					GetComponentInChildren<CharacterImpact>().WaitImpact(null, false);				
+					GetComponentInChildren<CharacterImpact>().WaitImpact(null, false, 1f, false);				
 					return;
 				case Hitter.eState.Whiff:
 					IsSwing = true;
@@ -405,11 +405,11 @@ public class Player : MonoBehaviour {
                         // the impact diameter scaled by the opponent's stat and the timing result.
                         if (Tables.rootJson["league"]["pro"].AsBool == false)
                         {
-                            float impact = 1f + Play.enemy.GetStatValue(Play.eStat.pitch, "impactDiameter") * Tables.rootJson["game"]["impactDiameter"].AsFloat;
-                            float tda = GetStat(Play.eStat.impact, "diameter") * impact;
+                            float impact = 1f + PlayerData.enemy.GetStat(PlayerData.eStat.pitch, "impactDiameter") * Tables.rootJson["game"]["impactDiameter"].AsFloat;
+                            float tda = GetStat(PlayerData.eStat.impact, "diameter") * impact;
                             TouchArea.instance.BatToTarget(thorw, tda * 0.5f);
                         }
-                        if (game.ctrl == UIGame.eCtrl.timing){
+                        if (game.ctrl == UIGame.eBattingCtrl.Press){
                             game.TimingReady();
                             game.IsDisableBattingSkill = true;
                             game.SetFadeOutSkillBtn();
@@ -423,18 +423,18 @@ public class Player : MonoBehaviour {
         });
 	}
 
-	public float GetStat(Play.eStat stat, string prop){
-		return Play.user.GetStatValue(stat, prop);
+	public float GetStat(PlayerData.eStat stat, string prop){
+		return PlayerData.user.GetStat(stat, prop);
 	}
 	IEnumerator SendNotSwingDelay(_Ball ball){
 		yield return new WaitForSeconds(Impact.instance.sendDelayNotSwing);
-		// If no swing happens within the delay, the hitter reports a Miss so the pitcher's side
+		// If no swing happens within the delay, the hitter reports NotSwing so the pitcher's side
 		// can continue.
 		if (IsSwing == false){
 			Impact.instance.SendEvent("notSwing", null);
 			JSONNode send = JSONNode.Parse(p2p.MakeData("ppBatting"));
 			Hitter.Swing swing = new Hitter.Swing();		
-			send["state"].AsInt = (int)Hitter.eState.Miss;
+			send["state"].AsInt = (int)Hitter.eState.NotSwing;
 			swing.Write(send);
 			p2p.Send(send);
 		}

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 using DMSimpleJSON;
 
 public class PlayerData
@@ -9,11 +10,42 @@ public class PlayerData
     public enum eStat { power, impact, force, pitch }
     public enum eRoom { curPro, everybodyPro, curStage, everybodyInternational, max }
 
+    /// <summary>
+    /// The two players of the match: the local user and the opponent, and which of them bats and
+    /// which pitches now.
+    /// </summary>
+    public static PlayerData user { get { return NetData.instance.playerData; } }
+    public static PlayerData enemy { get { return NetData.instance.enemyData; } }
+    public static PlayerData hitter { get { return Player.instance.athlete.athletePos == Athlete.eAthlete.hitter ? user : enemy; } }
+    public static PlayerData pitcher { get { return Player.instance.athlete.athletePos == Athlete.eAthlete.pitcher ? user : enemy; } }
+
+    /// <summary>
+    /// This player's match data, /DB/play/user or /DB/play/enemy.
+    /// </summary>
+    public JSONNode playJs { get { return Tables.rootJson["play"][this == user ? "user" : "enemy"]; } }
+
+    Dictionary<string, DMTexture> _skillTexList;
+    /// <summary>
+    /// The icon texture of each skill of the match athlete, by skill name, loaded on first use.
+    /// </summary>
+    public Dictionary<string, DMTexture> skillTexList {
+        get {
+            if (_skillTexList == null) {
+                _skillTexList = new Dictionary<string, DMTexture>();
+                foreach (var skill in playJs["athlete"]["skills"].AsObject.Dict) {
+                    JSONNode skillJson = Tables.instance.GetSkill(skill.Key);
+                    if (skillJson != null) _skillTexList[skill.Key] = FB2Resources.assetMng.LoadAsset<DMTexture>(skillJson["icon"].Value);
+                }
+            }
+            return _skillTexList;
+        }
+    }
+
     public PlayerData(JSONNode data)
     {
         Init(data);
     }
-    public JSONClass athilte { get { return data["characters"][data["athlete"]]; } }
+    public JSONClass athilte { get { return data["characters"][data["athlete"]].AsObject; } }
     public PlayerData Init(JSONNode data)
     {
         this.data = data;
@@ -27,9 +59,9 @@ public class PlayerData
     /// </summary>
     public void UpdateData()
     {
-        JSONClass chaData = data["characters"][data["athlete"]];
+        JSONClass chaData = data["characters"][data["athlete"]].AsObject;
         if (chaData != null && chaData.ContainsKey("bat")) {
-            batData = data["bats"][chaData["bat"]];
+            batData = data["bats"][chaData["bat"]].AsObject;
             if (!Tables.instance.chaJson.AsObject.ContainsKey(chaData["id"].Value)) {
                 chaData["id"] = "h00";
             }
@@ -37,7 +69,7 @@ public class PlayerData
                 batData["id"] = "bat01";
             }
         }
-        catcherData = data["catchers"][data["catcher"]];
+        catcherData = data["catchers"][data["catcher"]].AsObject;
         if (catcherData != null && !Tables.instance.catcherJson.AsObject.ContainsKey(catcherData["id"].Value)) {
             catcherData["id"] = "c00";
         }
@@ -53,12 +85,12 @@ public class PlayerData
     }
     public JSONNode GetTableCha()
     {
-        JSONClass cha = data["characters"][data["athlete"]];
+        JSONClass cha = data["characters"][data["athlete"]].AsObject;
         return Tables.instance.chaJson[cha["id"].Value];
     }
     public JSONNode GetTableBat()
     {
-        JSONClass cha = data["characters"][data["athlete"]];
+        JSONClass cha = data["characters"][data["athlete"]].AsObject;
         return Tables.instance.batJson[data["bats"][cha["bat"].Value]["id"].Value];
     }
 
@@ -85,7 +117,7 @@ public class PlayerData
     public void LoadCharacter()
     {
         if (_character == null) {
-            JSONClass cha = data["characters"][data["athlete"]];
+            JSONClass cha = data["characters"][data["athlete"]].AsObject;
             // Needs batData to be set, which requires an athlete with a bat.
             _character = Character.LoadCharacterFromID(cha["id"], batData["id"], new DMInstantiate(), cha);
         }
@@ -119,7 +151,7 @@ public class PlayerData
     /// </summary>
     public int GetStat(eStat stat)
     {
-        JSONClass chaData = data["characters"][data["athlete"]];
+        JSONClass chaData = data["characters"][data["athlete"]].AsObject;
 
         int vStat = 0;
 
@@ -175,7 +207,7 @@ public class PlayerData
     }
     public int GetSkill(string skill)
     {
-        JSONClass chaData = data["characters"][data["athlete"]];
+        JSONClass chaData = data["characters"][data["athlete"]].AsObject;
         JSONNode cha = Tables.instance.chaJson[chaData["id"]];
         // A skill absent from the character table returns 0 even if the character has a bonus for
         // it.
@@ -195,8 +227,8 @@ public class PlayerData
     }
     public int GetSpecialSkill(string skill)
     {
-        JSONClass chaData = data["characters"][data["athlete"]];
-        JSONClass bat = data["bats"][chaData["bat"]];
+        JSONClass chaData = data["characters"][data["athlete"]].AsObject;
+        JSONClass bat = data["bats"][chaData["bat"]].AsObject;
 
         return bat.ContainsKey("skills") ? bat["skills"][skill].AsInt : 0;
     }

@@ -60,7 +60,7 @@ public class StrikeZone : MonoBehaviour {
 				if (strikeMark != null){
 					strikeMark.transform.position = strikeTargetPos;
 					strikeMark.gameObject.SetActive(true);
-					float time = DMResource.instance.ResetPlay	(strikeMark);
+					float time = DMResource.instance.ResetPlay	(strikeMark, true);
 					DMResource.instance.Disable(strikeMark, time, false);
 				}
 			}

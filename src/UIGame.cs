@@ -195,7 +195,7 @@ public class UIGame : MonoBehaviour
 
 		DMTransform.SetChildActive(skillPivot, false);
 
-		var play = Play.user;
+		var play = PlayerData.user;
 		var skills = play.playJs["athlete"]["skills"].AsObject;
 		int idx = -1;
 
@@ -288,7 +288,7 @@ public class UIGame : MonoBehaviour
 		int idx = -1;
 
 		var athlete = Player.instance.athlete;
-		var play = Play.user;
+		var play = PlayerData.user;
 		var skills = play.playJs["athlete"]["skills"].AsObject;
 
 		switch(athlete.athletePos) {
@@ -352,7 +352,7 @@ public class UIGame : MonoBehaviour
 		// Stored levels are zero-based; value 0 is shown as "LV.1".
 		lvLabel.text = "LV."+ (lv + 1);
 
-		var skillTex = Play.user.skillTexList[key].texture;
+		var skillTex = PlayerData.user.skillTexList[key].texture;
 		var check = skillBtn.FindChild("check").transform;
 		
 		var texLabel = skillBtn.FindChild("icon").GetComponent<UITexture>();

@@ -28,31 +28,351 @@ namespace UnityEngine
 		}
 	}
 
+	public enum FilterMode
+	{
+		Point = 0,
+		Bilinear = 1,
+		Trilinear = 2
+	}
+
+	public enum TextureFormat
+	{
+		Alpha8 = 1,
+		ARGB4444 = 2,
+		RGB24 = 3,
+		RGBA32 = 4,
+		ARGB32 = 5
+	}
+
+	public enum RenderTextureFormat
+	{
+		ARGB32 = 0,
+		Depth = 1
+	}
+
 	public class Texture : Object
 	{
+		internal int m_Width;
+		internal int m_Height;
+		internal FilterMode m_FilterMode = FilterMode.Bilinear;
+
+		public int width
+		{
+			get { return m_Width; }
+		}
+
+		public int height
+		{
+			get { return m_Height; }
+		}
+
+		public FilterMode filterMode
+		{
+			get { return m_FilterMode; }
+			set { m_FilterMode = value; }
+		}
 	}
 
+	/// <summary>
+	/// A picture kept as colours, rows from the bottom. The placeholder for an art file (and a
+	/// downloaded picture, which is not decoded) is 2x2 white; a new texture starts clear.
+	/// </summary>
 	public sealed class Texture2D : Texture
 	{
+		Color[] m_Pixels;
+		TextureFormat m_Format;
+
+		internal Texture2D() : this(2, 2, TextureFormat.RGBA32, false)
+		{
+			for (int i = 0; i < m_Pixels.Length; i++)
+				m_Pixels[i] = Color.white;
+		}
+
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+		{
+			m_Width = width;
+			m_Height = height;
+			m_Format = format;
+			m_Pixels = new Color[width * height];
+		}
+
+		/// <summary>Level 0 only: the mip levels are not kept.</summary>
+		public Color[] GetPixels(int miplevel)
+		{
+			return (Color[])m_Pixels.Clone();
+		}
+
+		public void SetPixels(Color[] colors, int miplevel)
+		{
+			System.Array.Copy(colors, m_Pixels, System.Math.Min(colors.Length, m_Pixels.Length));
+		}
+
+		Color Texel(int x, int y)
+		{
+			x = ((x % m_Width) + m_Width) % m_Width;
+			y = ((y % m_Height) + m_Height) % m_Height;
+			return m_Pixels[y * m_Width + x];
+		}
+
+		/// <summary>At normalized coordinates, between the four nearest texels, repeating at the edges.</summary>
+		public Color GetPixelBilinear(float u, float v)
+		{
+			if (m_Pixels.Length == 0)
+				return new Color(0f, 0f, 0f, 0f);
+			float x = u * m_Width - 0.5f, y = v * m_Height - 0.5f;
+			int x0 = (int)System.Math.Floor(x), y0 = (int)System.Math.Floor(y);
+			float fx = x - x0, fy = y - y0;
+			Color a = Lerp(Texel(x0, y0), Texel(x0 + 1, y0), fx);
+			Color b = Lerp(Texel(x0, y0 + 1), Texel(x0 + 1, y0 + 1), fx);
+			return Lerp(a, b, fy);
+		}
+
+		static Color Lerp(Color a, Color b, float t)
+		{
+			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
+		}
+
+		/// <summary>Nothing is drawn, so the pixels read from the screen are black.</summary>
+		public void ReadPixels(Rect source, int destX, int destY)
+		{
+			for (int y = 0; y < (int)source.height; y++)
+				for (int x = 0; x < (int)source.width; x++)
+					if (destX + x >= 0 && destX + x < m_Width && destY + y >= 0 && destY + y < m_Height)
+						m_Pixels[(destY + y) * m_Width + destX + x] = Color.black;
+		}
+
+		/// <summary>Uploads to the graphics card: nothing to do here.</summary>
+		public void Apply()
+		{
+		}
+
+		internal override Object CloneAsset()
+		{
+			Texture2D copy = (Texture2D)base.CloneAsset();
+			copy.m_Pixels = (Color[])m_Pixels.Clone();
+			return copy;
+		}
 	}
 
+	public sealed class Texture3D : Texture
+	{
+	}
+
+	/// <summary>A render target: created once a camera renders into it, until released.</summary>
+	public class RenderTexture : Texture
+	{
+		internal int m_Depth;
+		internal RenderTextureFormat m_Format;
+		internal bool m_Created;
+		bool m_GenerateMips = true;
+
+		public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
+		{
+			m_Width = width;
+			m_Height = height;
+			m_Depth = depth;
+			m_Format = format;
+		}
+
+		public static RenderTexture active { get; set; }
+
+		public bool generateMips
+		{
+			get { return m_GenerateMips; }
+			set { m_GenerateMips = value; }
+		}
+
+		public bool IsCreated()
+		{
+			return m_Created;
+		}
+
+		public void Release()
+		{
+			m_Created = false;
+		}
+	}
+
+	/// <summary>A clip's curves are not kept; its length is (0 for a placeholder).</summary>
 	public sealed class AnimationClip : Object
 	{
+		internal float m_Length;
+
+		public float length
+		{
+			get { return m_Length; }
+		}
 	}
 
+	/// <summary>The states and transitions are not kept; the clips it uses are (none for a placeholder).</summary>
 	public class RuntimeAnimatorController : Object
 	{
+		internal AnimationClip[] m_AnimationClips = new AnimationClip[0];
+
+		public AnimationClip[] animationClips
+		{
+			get { return m_AnimationClips; }
+		}
 	}
 
 	public sealed class AudioClip : Object
 	{
 	}
 
-	public class Material : Object
-	{
-	}
-
 	public sealed class Shader : Object
 	{
+		/// <summary>The global textures that shaders would read.</summary>
+		internal static readonly Dictionary<string, Texture> s_GlobalTextures = new Dictionary<string, Texture>();
+
+		Shader()
+		{
+		}
+
+		Shader(string name)
+		{
+			this.name = name;
+		}
+
+		/// <summary>The shaders' code is not here: any name gives a shader of that name.</summary>
+		public static Shader Find(string name)
+		{
+			return new Shader(name);
+		}
+
+		public static void SetGlobalTexture(string propertyName, Texture tex)
+		{
+			s_GlobalTextures[propertyName] = tex;
+		}
+	}
+
+	/// <summary>
+	/// A material's shader and property values. With no shader code, a property exists once it
+	/// has been set; mainTexture is "_MainTex" and color "_Color". A placeholder material's shader
+	/// has no name.
+	/// </summary>
+	public class Material : Object
+	{
+		Shader m_Shader;
+		Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
+		Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
+		Dictionary<string, float> m_Floats = new Dictionary<string, float>();
+
+		/// <summary>A blank material (the placeholder; Unity itself has no such constructor).</summary>
+		public Material()
+		{
+			m_Shader = Shader.Find(string.Empty);
+		}
+
+		public Material(Shader shader)
+		{
+			m_Shader = shader;
+		}
+
+		public Material(Material source)
+		{
+			name = source.name;
+			m_Shader = source.m_Shader;
+			m_Textures = new Dictionary<string, Texture>(source.m_Textures);
+			m_Colors = new Dictionary<string, Color>(source.m_Colors);
+			m_Floats = new Dictionary<string, float>(source.m_Floats);
+		}
+
+		public Shader shader
+		{
+			get { return m_Shader; }
+			set { m_Shader = value; }
+		}
+
+		public Texture mainTexture
+		{
+			get { return GetTexture("_MainTex"); }
+			set { SetTexture("_MainTex", value); }
+		}
+
+		public Color color
+		{
+			get { return GetColor("_Color"); }
+			set { SetColor("_Color", value); }
+		}
+
+		public bool HasProperty(string propertyName)
+		{
+			return m_Textures.ContainsKey(propertyName) || m_Colors.ContainsKey(propertyName) || m_Floats.ContainsKey(propertyName);
+		}
+
+		public Texture GetTexture(string propertyName)
+		{
+			Texture t;
+			return m_Textures.TryGetValue(propertyName, out t) ? t : null;
+		}
+
+		public void SetTexture(string propertyName, Texture texture)
+		{
+			m_Textures[propertyName] = texture;
+		}
+
+		internal Color GetColor(string propertyName)
+		{
+			Color c;
+			return m_Colors.TryGetValue(propertyName, out c) ? c : new Color(0f, 0f, 0f, 0f);
+		}
+
+		public void SetColor(string propertyName, Color color)
+		{
+			m_Colors[propertyName] = color;
+		}
+
+		public void SetFloat(string propertyName, float value)
+		{
+			m_Floats[propertyName] = value;
+		}
+
+		internal override Object CloneAsset()
+		{
+			Material copy = new Material(this);
+			return copy;
+		}
+	}
+
+	/// <summary>Vertices only; the bounds follow them.</summary>
+	public sealed class Mesh : Object
+	{
+		Vector3[] m_Vertices = new Vector3[0];
+		Bounds m_Bounds;
+
+		public Mesh()
+		{
+		}
+
+		public Vector3[] vertices
+		{
+			get { return (Vector3[])m_Vertices.Clone(); }
+			set
+			{
+				m_Vertices = (Vector3[])value.Clone();
+				RecalculateBounds();
+			}
+		}
+
+		public Bounds bounds
+		{
+			get { return m_Bounds; }
+		}
+
+		void RecalculateBounds()
+		{
+			if (m_Vertices.Length == 0)
+			{
+				m_Bounds = new Bounds(Vector3.zero, Vector3.zero);
+				return;
+			}
+			Vector3 lo = m_Vertices[0], hi = m_Vertices[0];
+			foreach (Vector3 v in m_Vertices)
+			{
+				lo = Vector3.Min(lo, v);
+				hi = Vector3.Max(hi, v);
+			}
+			m_Bounds = new Bounds((lo + hi) * 0.5f, hi - lo);
+		}
 	}
 }

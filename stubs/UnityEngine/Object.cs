@@ -152,7 +152,6 @@ namespace UnityEngine
 		DontRequireReceiver = 1
 	}
 
-	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class HideInInspector : Attribute
 	{
 	}

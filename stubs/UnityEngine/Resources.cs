@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.Resources (Unity engine): loads from the Resources/ folder beside the
 // program, by path without extension and ignoring case. A text file gives a TextAsset, a
 // .prefab file (a plain JSON description of a GameObject) gives a prefab GameObject, an art or
-// sound file a blank placeholder of its kind; anything else is null. Loads are cached.
+// sound file a blank placeholder of its kind (or the asset that a plain form in the file describes,
+// as AssetBundle.cs reads it); anything else is null. Loads are cached.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -109,6 +110,10 @@ namespace UnityEngine
 				return PrefabReader.Read(File.ReadAllText(file));
 			if (kind == typeof(TextAsset))
 				return new TextAsset(File.ReadAllBytes(file));
+			// An asset file may hold the plain form of a bundle's asset (e.g. a material's shader).
+			AssetBundle plain = AssetBundle.LoadFromMemory(File.ReadAllBytes(file));
+			if (plain != null && kind.IsInstanceOfType(plain.mainAsset))
+				return plain.mainAsset;
 			return (Object)Activator.CreateInstance(kind, true);
 		}
 

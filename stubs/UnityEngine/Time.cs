@@ -11,6 +11,7 @@ namespace UnityEngine
 		internal static bool s_InFixed;
 		internal static float time;
 		internal static int frameCount;
+		internal static float realtimeSinceStartup;
 
 		public static float deltaTime
 		{
@@ -40,11 +41,12 @@ namespace UnityEngine
 			s_UnscaledDeltaTime = dt;
 			s_DeltaTime = dt * s_TimeScale;
 			time += s_DeltaTime;
+			realtimeSinceStartup += dt;
 		}
 
 		internal static void Reset()
 		{
-			s_DeltaTime = s_UnscaledDeltaTime = time = 0f;
+			s_DeltaTime = s_UnscaledDeltaTime = time = realtimeSinceStartup = 0f;
 			s_FixedDeltaTime = 0.02f;
 			s_TimeScale = 1f;
 			frameCount = 0;

@@ -42,16 +42,16 @@ namespace HutongGames.PlayMaker.Actions {
 			// Enum names are split at '_' into two keys, so power_velocity gives "power" and
 			// "velocity". New names need exactly one underscore.
 			string[] key = stat.ToString().Split('_');
-			Play play = null;
+			PlayerData play = null;
 
 			switch(target) {
-				case eTarget.user: play = Play.user; break;
-				case eTarget.enemy: play = Play.enemy; break;
-				case eTarget.hitter: play = Play.hitter; break;
-				case eTarget.pitcher: play = Play.pitcher; break;
+				case eTarget.user: play = PlayerData.user; break;
+				case eTarget.enemy: play = PlayerData.enemy; break;
+				case eTarget.hitter: play = PlayerData.hitter; break;
+				case eTarget.pitcher: play = PlayerData.pitcher; break;
 			}
 
-			float value = play.GetStatValue(key[0], key[1]);
+			float value = play.GetStat(key[0], key[1]);
 
 			JsonPlaymaker.SetStringFromKey(Fsm, storeJs.Value, value.ToString());
 			if(!store.IsNone) store.Value = value;

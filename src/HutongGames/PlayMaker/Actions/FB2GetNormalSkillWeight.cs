@@ -27,7 +27,7 @@ namespace HutongGames.PlayMaker.Actions {
 
 		public override void OnEnter() {
 			string key = JsonPlaymaker.GetStringFromKey(skillKeyJs.Value, Fsm);
-			Play play = (target == Target.user) ? Play.user : Play.enemy;
+			PlayerData play = (target == Target.user) ? PlayerData.user : PlayerData.enemy;
 			// The raw skill is divided by 98, so a skill of 49 gives 0.5.
 			float value = play.GetSkill(key) / 98f;
 

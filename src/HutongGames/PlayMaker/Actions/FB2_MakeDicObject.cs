@@ -70,8 +70,8 @@ namespace HutongGames.PlayMaker.Actions
 				// Renaming the slot to the item id means FindChild by index no longer matches it
 				// afterward, so a row object is filled only once.
 				trans.name = itemId;
-				JSONNode node = FB2ID2CardDisplay.Key2Card( null, Tables.instance.GetData( itemType.Value+"/"+itemId ).AsObject );
-				NguiSerialize.Serialize( trans, node );
+				JSONNode node = FB2ID2CardDisplay.Key2Card( null, Tables.instance.GetData( itemType.Value+"/"+itemId ).AsObject, false );
+				NguiSerialize.Serialize( trans, node, false );
 				// A card counts as owned when its id appears in the group's owned array. With a
 				// null array nothing is owned, and the row cannot complete.
 				if( getCard != null && getCard.FindString( itemId ) != -1 ) {

@@ -73,13 +73,11 @@ namespace HutongGames.PlayMaker.Actions
                         }
                     }
                     break;
-                case (int)(_Ball.eState.hitLand):
+                case (int)(_Ball.eState.hitLandFirst):
                     if (_Ball.curBall != null)
                     {
                         if (_Ball.curBall.ballFlyObj.IsHitFirst)
                         {
-                            // Reports hitLandFirst, not hitLand, so it matches in CheckState only
-                            // when state lists hitLandFirst.
                             CheckState(_Ball.curBall, _Ball.eState.hitLandFirst);
                             return;
                         }
@@ -87,7 +85,7 @@ namespace HutongGames.PlayMaker.Actions
                     }
                     break;
 
-                case (int)(_Ball.eState.flyFalldown):
+                case (int)(_Ball.eState.flyFalldownFirst):
                     if (_Ball.curBall != null)
                     {
                         if (_Ball.curBall.ballFlyObj.IsFalldown)

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DMLog
+{
+	public static void ErrorLog(string message)
+	{
+		Debug.LogError(message);
+	}
+}

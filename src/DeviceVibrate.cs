@@ -1,0 +1,7 @@
+/// <summary>
+/// The vibration option, kept for the device.
+/// </summary>
+public class DeviceVibrate
+{
+	public static bool vibrate;
+}
