@@ -199,8 +199,8 @@ public class PlayerData
     }
     public float GetStat(string stat, string prop)
     {
-        // Covers power, impact and force only; pitch and unknown names return 0.
-        for (eStat e = eStat.power; e < eStat.pitch; ++e) {
+        // Unknown names return 0.
+        for (eStat e = eStat.power; e <= eStat.pitch; ++e) {
             if (e.ToString() == stat) return GetStat(e, prop);
         }
         return 0;

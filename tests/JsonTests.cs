@@ -51,6 +51,7 @@ public class JsonTests
 	{
 		Assert.Null(JSONNode.Parse(null));
 		Assert.Null(JSONNode.Parse(""));
+		Assert.Null(JSONNode.Parse("plain text"));
 	}
 
 	[Theory]
@@ -58,7 +59,6 @@ public class JsonTests
 	[InlineData("{\"a\":1]")]
 	[InlineData("{\"a\":\"x}")]
 	[InlineData("{\"a\"}")]
-	[InlineData("{}x")]
 	public void UnbalancedOrStrayTextThrows(string text)
 	{
 		Assert.Throws<FormatException>(() => JSONNode.Parse(text));

@@ -239,8 +239,9 @@ namespace DMSimpleJSON
 		/// characters { } [ ] : , " are structure and whitespace is dropped. Every scalar, quoted or
 		/// not, becomes new JSONData(text), so numbers, true, false and null keep their text and
 		/// ReplaceDic applies to values; keys are kept as read. Returns the outermost container,
-		/// or null for null, empty or blank text. Unbalanced brackets or quotes, a value without a
-		/// key inside an object, and text outside the outermost container throw FormatException.
+		/// or null when the text holds none (null, blank or plain text; text outside the container is
+		/// passed over). Unbalanced brackets or quotes and a value without a key inside an object
+		/// throw FormatException.
 		/// </summary>
 		public static JSONNode Parse(string aJSON)
 		{
@@ -324,7 +325,7 @@ namespace DMSimpleJSON
 
 					case '"':
 						if (ReferenceEquals(ctx, null))
-							throw new FormatException("JSON: text outside a container at " + i);
+							break;
 						quoteMode = !quoteMode;
 						quoted = true;
 						break;
@@ -339,7 +340,7 @@ namespace DMSimpleJSON
 					case '\\':
 						{
 							if (ReferenceEquals(ctx, null))
-								throw new FormatException("JSON: text outside a container at " + i);
+								break;
 							++i;
 							if (i >= aJSON.Length)
 								throw new FormatException("JSON: escape at the end");
@@ -363,9 +364,8 @@ namespace DMSimpleJSON
 						break;
 
 					default:
-						if (ReferenceEquals(ctx, null))
-							throw new FormatException("JSON: text outside a container at " + i);
-						token.Append(c);
+						if (!ReferenceEquals(ctx, null))
+							token.Append(c);
 						break;
 				}
 				++i;

@@ -116,7 +116,7 @@ namespace DMSocketUDP
 				}
 				return true;
 			} catch(SocketException e) {
-				if(e.ErrorCode != 10035) {
+				if((int)e.SocketErrorCode != 10035) {
 					DMLog.ErrorLog("Recv:" + e.Message);
 					return false;
 				}

@@ -163,7 +163,8 @@ namespace UnityEngine
 				result = map[v];
 				return true;
 			}
-			object copy = Activator.CreateInstance(t, true);
+			object copy = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+				? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
 			map[v] = copy;
 			CopyFields(v, copy, map);
 			result = copy;
