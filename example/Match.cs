@@ -4,6 +4,8 @@
 // Animation and physics are plain: where a step needs an Animator state that the controller's
 // state machine would enter, the host enters it with Animator.Play (standing for the engine).
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using DMSimpleJSON;
 using UnityEngine;
 
@@ -13,7 +15,7 @@ public static partial class Program
 	public static void BuildMatchScene()
 	{
 		GameObject scene = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scenes/Game"));
-		foreach (Transform root in scene.transform.Cast())
+		foreach (Transform root in scene.transform.Children())
 			root.parent = null;
 		UnityEngine.Object.DestroyImmediate(scene);
 		Engine.Step();
@@ -26,9 +28,10 @@ public static partial class Program
 	/// </summary>
 	public static void SetupMatch(bool isHitter, bool ai)
 	{
+		// The project's global FSM variable for the fly ball (the host declares globals).
 		HutongGames.PlayMaker.FsmVariables globals = HutongGames.PlayMaker.FsmVariables.GlobalVariables;
 		if (globals.FindFsmGameObject("ballFly") == null)
-			globals.GameObjectVariables = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Append(globals.GameObjectVariables, new HutongGames.PlayMaker.FsmGameObject("ballFly")));
+			globals.GameObjectVariables = globals.GameObjectVariables.Append(new HutongGames.PlayMaker.FsmGameObject("ballFly")).ToArray();
 		Tables.rootJson["game"] = new JSONClass();
 		Tables.rootJson["league"]["pro"] = "false";
 		Tables.rootJson["play"]["user"]["athlete"] = NetData.instance.playerData.athilte;
@@ -65,19 +68,35 @@ public static partial class Program
 		athlete.GetComponentInChildren<Animator>().Play(state);
 	}
 
+	/// <summary>
+	/// The release: what Pitching.FixedUpdate does when the pitching clip's time reaches
+	/// throwTime. A blank controller has no clip, so the host stands in for it here.
+	/// </summary>
+	public static void ReleasePitch()
+	{
+		Pitching pitching = Pitching.instance;
+		pitching.enabled = false;
+		pitching.callback(Pitcher.eState.BallThrow, pitching.ball);
+		pitching.StartCoroutine("EndCheck");
+	}
+
 	static partial void Match(string[] args)
 	{
 		BuildMatchScene();
 		SetupMatch(false, true);
+		List<JSONNode> sent = new List<JSONNode>();
+		DMDelagate.CallbackJson toAi = FB2Native.SendP2P;
+		FB2Native.SendP2P = json => { sent.Add(DMGooglePlay.p2pDecryption(json["p2p"])); toAi(json); };
 		Player player = Player.instance;
 		Console.WriteLine("match: you pitch with " + Pitcher.instance.character.chaID + ", the AI bats with " + Hitter.instance.character.chaID
 			+ " (" + Hitter.instance.character.batID + "); the AI answered ppInitPlayer: isEnemyInit " + Tables.rootJson["game"]["isEnemyInit"].Value);
 		player.StartGame();
 		player.ReadySend();
 		Engine.Step(2);
-		Console.WriteLine("ready: readyIdle " + Tables.rootJson["game"]["readyIdle"].Value + ", skill menu " + string.Join(",", ShownSkills()));
+		Console.WriteLine("ready: readyIdle " + Tables.rootJson["game"]["readyIdle"].Value + ", skill menu " + string.Join(",", ShownSkills())
+			+ ", selected " + Pitcher.instance.GetSkillName());
 
-		// Pitch 1: the player pitches. A tap on a skill button, then press, drag and release.
+		// Pitch 1: the player pitches: a tap on a skill button, then press, drag, hold and release.
 		UICamera.Notify(UIGame.instance.skillPivot.Find("curve").gameObject, "OnClick", null);
 		Console.WriteLine("pitch 1: skill " + Pitcher.instance.GetSkillName() + " (weight " + Pitcher.instance.GetSkillWeight().ToString("0.###")
 			+ "), pitch preview playing " + BallTrail.instance.IsActiveTrail);
@@ -92,14 +111,15 @@ public static partial class Program
 			+ PitchingFsm().FsmVariables.FindFsmFloat("setTimingGauge").Value.ToString("0.##") + ", Pitching FSM got " + PitchingFsm().Fsm.LastEvent);
 		// The "Pitching" FSM judges the timing and calls SendThrowBall.
 		player.SendThrowBall(JSONNode.Parse("{\"judgment\":\"good\",\"force\":\"0.8\",\"impactDiameter\":\"0.2\",\"random\":\"0.05\",\"weight\":\"1\"}"));
-		Console.WriteLine("  sent ppPitching: timing " + Tables.rootJson["game"]["timing"].Value + ", ball spot " + StrikeZone.instance.targetObj.position
-			+ " (" + StrikeOrBall() + "), the AI is batting: isAI " + Tables.rootJson["game"]["isAI"].Value);
+		Console.WriteLine("  sent " + sent[sent.Count - 1]["method"].Value + ": timing " + Tables.rootJson["game"]["timing"].Value + ", ball spot "
+			+ StrikeZone.instance.targetObj.position + " (" + StrikeOrBall() + "), the AI is batting: isAI " + Tables.rootJson["game"]["isAI"].Value);
 		Engine.Run(0.55f);
-		PlayState(Pitcher.instance, "Pitcher.Pitching");
-		Engine.Step(2);
-		Windup();
+		Pitch();
+		Engine.Step(3);
+		Console.WriteLine("  the AI's swing: " + Hitter.instance.GetState() + " (its look-ahead finds the ball's path already over)");
+		EndPitch();
 
-		// Sides swap for the other half (the scene's FSM runs FB2HitterPitcherSwitch).
+		// The other half: the scene's FSM swaps the sides (FB2HitterPitcherSwitch); the AI pitches.
 		RunAction(new HutongGames.PlayMaker.Actions.FB2HitterPitcherSwitch());
 		player = Player.instance;
 		PlayState(Hitter.instance, "Hitter.BattingIdle");
@@ -115,13 +135,18 @@ public static partial class Program
 		UIGame.instance.TouchPress();
 		UIGame.instance.TouchRelease();
 		Engine.Step();
-		Console.WriteLine("  swing before the release: " + Hitter.instance.GetState() + " (no ball in flight); EffectImpact got "
+		Console.WriteLine("  a swing before the pitch: " + Hitter.instance.GetState() + " (no ball in flight), EffectImpact got "
 			+ PlayMakerFSM.FindFsmOnGameObject(Hitter.instance.gameObject, "EffectImpact").Fsm.LastEvent);
-		PlayState(Pitcher.instance, "Pitcher.Pitching");
-		Engine.Step(2);
-		Windup();
+		Pitch();
+		UIGame.instance.TouchPress();
+		UIGame.instance.TouchRelease();
+		Engine.Step(3);
+		JSONNode batting = sent[sent.Count - 1];
+		Console.WriteLine("  your swing: " + (Hitter.eState)batting["state"].AsInt + ", timing ratio " + batting["ratioY"].Value + " (the ball is predicted past), sent "
+			+ batting["method"].Value + ", EffectImpact judgment " + PlayMakerFSM.FindFsmOnGameObject(Hitter.instance.gameObject, "EffectImpact").FsmVariables.GetFsmString("judgment").Value);
+		EndPitch();
 
-		// Where a landed ball would be judged (FB2GroundJudgment on the ball), and the judgment sent.
+		// Where a landed ball is judged (FB2GroundJudgment on the ball), and the judgment sent.
 		foreach (Vector3 spot in new[] { new Vector3(-20f, 0f, 15f), new Vector3(5f, 0f, 40f), new Vector3(0f, 0f, 70f) })
 		{
 			GameObject marker = new GameObject("landing");
@@ -129,18 +154,28 @@ public static partial class Program
 			HutongGames.PlayMaker.Actions.FB2GroundJudgment judge = new HutongGames.PlayMaker.Actions.FB2GroundJudgment();
 			RunAction(judge, marker, a => { a.gameObject = new HutongGames.PlayMaker.FsmOwnerDefault(); a.store = new HutongGames.PlayMaker.FsmString("j"); });
 			player.SendJudgment(judge.store.Value);
-			Console.WriteLine("judgment of a ball landing at " + spot + ": " + judge.store.Value);
+			Console.WriteLine("judgment of a ball landing at " + spot + ": " + judge.store.Value + " (sent " + sent[sent.Count - 1]["method"].Value + ")");
 		}
+		Console.WriteLine("(a hit ball does not fly here: nothing moves a Rigidbody, so no ball lands by itself)");
 	}
 
-	/// <summary>What the windup shows, and where the pitch stops: the release waits for the
-	/// pitching clip's time, and the blank controller has no clip (plain animation).</summary>
-	static void Windup()
+	/// <summary>The windup (the host enters "Pitcher.Pitching" as the state machine would) and the release.</summary>
+	static void Pitch()
 	{
+		PlayState(Pitcher.instance, "Pitcher.Pitching");
+		while (!Pitching.instance.enabled)
+			Engine.Step();
 		_Ball ball = _Ball.curBall;
-		Console.WriteLine("  windup: ball " + ball.ballThrow.actSkill.key + " at " + ball.ballThrow.curSpeedKm.ToString("0") + " km/h, catcher Ready "
-			+ Catching.instance.GetComponentInChildren<Animator>().GetBool("Ready") + "; the release waits for the pitching clip, which the blank controller has not: stopped here");
-		Pitching.instance.enabled = false;
+		Console.Write("  windup: " + ball.ballThrow.actSkill.key + " at " + ball.ballThrow.curSpeedKm.ToString("0") + " km/h, catcher Ready "
+			+ Catching.instance.GetComponentInChildren<Animator>().GetBool("Ready"));
+		ReleasePitch();
+		Console.WriteLine("; released (by the host, for the pitching clip): throw active " + ball.ballThrow.IsThrowActive
+			+ ", its 0 s placeholder path ends at the next physics step");
+	}
+
+	static void EndPitch()
+	{
+		PlayState(Pitcher.instance, "Pitcher.PitchingIdle");
 		_BallData.instance.DestroyAllBalls();
 		Engine.Step();
 	}
@@ -161,10 +196,10 @@ public static partial class Program
 		action.OnEnter();
 	}
 
-	static System.Collections.Generic.List<string> ShownSkills()
+	static List<string> ShownSkills()
 	{
-		System.Collections.Generic.List<string> names = new System.Collections.Generic.List<string>();
-		foreach (Transform button in UIGame.instance.skillPivot.Cast())
+		List<string> names = new List<string>();
+		foreach (Transform button in UIGame.instance.skillPivot.Children())
 			if (button.gameObject.activeSelf)
 				names.Add(button.name);
 		return names;
@@ -175,9 +210,9 @@ public static partial class Program
 		return PlayMakerFSM.FindFsmOnGameObject(Pitcher.instance.gameObject, "Pitching");
 	}
 
-	static System.Collections.Generic.List<Transform> Cast(this Transform t)
+	static List<Transform> Children(this Transform t)
 	{
-		System.Collections.Generic.List<Transform> list = new System.Collections.Generic.List<Transform>();
+		List<Transform> list = new List<Transform>();
 		foreach (Transform child in t)
 			list.Add(child);
 		return list;

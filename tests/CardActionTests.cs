@@ -215,4 +215,52 @@ public class CardActionTests : TablesWorld
 		Assert.Equal(new[] { "gold", "nickname" }, db.GetData("user").AsObject.Dict.Keys);
 		Assert.Equal("Slugger", S("/DB/user/nickname"));
 	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go;
+	}
+
+	[Fact]
+	public void CardDictionaryRowsCountOwnedAndCompleted()
+	{
+		db.SetData("user/cardDic", JSONNode.Parse("""{"a1":["h00","h01"],"a1Complete":"true","b1":[]}"""));
+		GameObject partition = new GameObject("partition"), line = new GameObject("line"), list = new GameObject("list");
+		partition.AddComponent<BoxCollider>().size = new Vector3(1, 40, 1);
+		Child(partition, "name").AddComponent<UILabel>();
+		line.AddComponent<BoxCollider>().size = new Vector3(1, 100, 1);
+		line.transform.localPosition = new Vector3(0, -40, 0);
+		for (int i = 0; i < 4; i++)
+		{
+			GameObject slot = Child(line, i.ToString());
+			Child(slot, "off");
+			if (i == 0)
+				Child(slot, "name").AddComponent<UILabel>();
+		}
+		Child(line, "clear_tag").SetActive(false);
+		Child(line, "button_get").SetActive(false);
+		Child(Child(line, "reward"), "reward_label").AddComponent<UILabel>();
+		FsmFloat height = new FsmFloat("h");
+		Run<FB2_MakeDicObject>(a =>
+		{
+			a.partition = partition; a.line = line; a.parent = list; a.dicJs = "/DB/cardDic"; a.baseOffset = -40; a.lineOffset = -100; a.storeTotalHeight = height;
+			a.storeTotalCardJs = "/JS/total"; a.storeGetCardJs = "/JS/get"; a.storeCompleteJs = "/JS/complete"; a.storeGetCompleteJs = "/JS/claimed"; a.storeLineJs = "/JS/lines";
+		});
+		Assert.Equal("3 2 1 1 2", S("/JS/total") + " " + S("/JS/get") + " " + S("/JS/complete") + " " + S("/JS/claimed") + " " + S("/JS/lines"));
+		Assert.Equal(280f, height.Value);
+		Assert.False(partition.activeSelf || line.activeSelf);
+		Transform rookie = list.transform.GetChild(1), star = list.transform.GetChild(3);
+		Assert.Equal("루키 카드", list.transform.GetChild(0).Find("name").GetComponent<UILabel>().text);
+		Assert.Equal("Hong Gildong", rookie.Find("h00/name").GetComponent<UILabel>().text);
+		Assert.False(rookie.Find("h01/off").gameObject.activeSelf);
+		Assert.True(rookie.Find("clear_tag").gameObject.activeSelf);
+		Assert.False(rookie.Find("2").gameObject.activeSelf);
+		Assert.True(star.Find("h01/off").gameObject.activeSelf);
+		Assert.False(star.Find("button_get").gameObject.activeSelf);
+		Assert.Equal("200", star.Find("reward/reward_label").GetComponent<UILabel>().text);
+		Assert.Equal(-140f, list.transform.GetChild(2).localPosition.y);
+		Assert.Equal(-180f, star.localPosition.y);
+	}
 }

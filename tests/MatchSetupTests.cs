@@ -64,6 +64,11 @@ static class MatchWorld
 		athlete.GetComponentInChildren<Animator>().Play(state, 0, time);
 	}
 
+	public static void Near(Vector3 expected, Vector3 actual)
+	{
+		Assert.True((expected - actual).magnitude < 1e-4f, expected + " != " + actual);
+	}
+
 	public static PlayMakerFSM Fsm(Component c, string name)
 	{
 		return PlayMakerFSM.FindFsmOnGameObject(c.gameObject, name);
@@ -101,21 +106,16 @@ static class MatchWorld
 				b.ballThrow.Throw(b.transform, Pitching.instance.ballEquip, 1f);
 		});
 		Play(Pitcher.instance, "Pitcher.Pitching");
-		Engine.Step(2);
+		while (!Pitching.instance.enabled)
+			Engine.Step();
 		Release();
 		return ball;
 	}
 
-	/// <summary>
-	/// What Pitching.FixedUpdate does when the pitching clip reaches throwTime, which a blank
-	/// controller's clip never does: the release.
-	/// </summary>
+	/// <summary>The release, which the pitching clip would give (see Program.ReleasePitch).</summary>
 	public static void Release()
 	{
-		Pitching p = Pitching.instance;
-		p.enabled = false;
-		p.callback(Pitcher.eState.BallThrow, p.ball);
-		p.StartCoroutine("EndCheck");
+		Program.ReleasePitch();
 	}
 }
 
@@ -146,5 +146,164 @@ public class MatchSetupTests
 		Assert.Equal("homerun", GameScene.instance.CaclJudgment(new Vector3(0, 0, 70)));
 		Assert.False(_BallData.instance.ballFlyObj.activeSelf);
 		Assert.EndsWith("(Clone)", _BallData.instance.ballFlyObj.name);
+	}
+
+	static string[] Parts(GameObject go)
+	{
+		return go.GetComponent<SkinnedMeshRenderer>().sharedMaterials.Select(m => m.name).ToArray();
+	}
+
+	[Fact]
+	public void CharacterBatAndCatcherModelsComeFromTheTables()
+	{
+		MatchWorld.Tables();
+		GameObject go = Character.LoadCharacterFromID("h01", "bat02", null, null);
+		Character c = go.GetComponent<Character>();
+		Assert.Equal("h01", go.name);
+		Assert.Equal(new[] { "face01", "hair01", "over01", "under01", "hand01", "shoes01", "band01" }, Parts(go));
+		Assert.Equal("Toon/Character", go.GetComponent<SkinnedMeshRenderer>().sharedMaterial.shader.name);
+		Assert.Equal("pivot_ballLeft", c.GetPivot(Character.eEquip.ball).name); // left-handed
+		Assert.Equal("GAME / LeftHand", go.GetComponent<PlayMakerFSM>().Fsm.LastEvent);
+		GameObject bat = c.GetEquip(Character.eEquip.bat);
+		Assert.Equal("bat02", bat.name);
+		Assert.Equal(LayerMask.NameToLayer("Object"), bat.layer);
+		Assert.Same(c.GetPivot(Character.eEquip.bat).GetComponent<CapsuleCollider>(), c.batCollider);
+		c.SetController(Athlete.eAthlete.pitcher);
+		Assert.Equal("controlpitcherLeft", go.GetComponent<Animator>().runtimeAnimatorController.name);
+
+		// Unknown ids fall back to h00 and bat01; a costume part wins when it is an asset.
+		Transform parent = new GameObject("parent").transform;
+		GameObject other = Character.LoadCharacterFromID("h99", "bat99", new DMInstantiate(parent), JSONNode.Parse("{\"parts\":[\"face01\",\"null\",\"over09\"]}"));
+		Assert.Same(parent, other.transform.parent);
+		Assert.Equal("bat01", other.GetComponent<Character>().batID);
+		Assert.Equal(new[] { "face01", "hair00", "over00", "under00", "hand00", "shoes00" }, Parts(other));
+		Assert.Equal("pivot_ball", other.GetComponent<Character>().GetPivot(Character.eEquip.ball).name);
+
+		GameObject catcher = Catcher.LoadCatcherFromID("c01", null);
+		Assert.Equal("c01", catcher.GetComponent<Catcher>().id);
+		Assert.Equal(new[] { "face01", "over01", "under01", "hand01" }, Parts(catcher));
+		catcher.GetComponent<Catcher>().SetShopController();
+		Assert.Equal("shop0", catcher.GetComponent<Animator>().runtimeAnimatorController.name);
+
+		// A character whose model is not an asset is logged and gives null.
+		Tables.instance.chaJson["h00"]["type"] = "9";
+		Assert.Null(Character.LoadCharacterFromID("h00", "bat01", null, null));
+		Assert.Contains(MatchWorld.Log, l => l.Contains("LoadCharacterFromID:h00:bat01"));
+	}
+
+	[Fact]
+	public void ObjectActionsLoadSwapAndFindTheModels()
+	{
+		MatchWorld.Start(true);
+		FsmGameObject store = new FsmGameObject("o");
+		// Unset object fields of a saved FSM action are None variables, not null.
+		Action<FB2LoadObject> none = a => { a.parent = new FsmGameObject(); a.spawnPoint = new FsmGameObject(); a.spawnRotation = new FsmGameObject(); a.storeObject = store; };
+		FB2LoadObject load = MatchWorld.Run<FB2LoadObject>(a => { none(a); a.valueType = FB2LoadObject.eFrom.CharacterID; a.valueJs = "h01"; a.position = new Vector3(1f, 0f, 2f); });
+		GameObject first = store.Value;
+		Assert.Equal("h01", first.GetComponent<Character>().chaID);
+		Assert.Equal("controlmenu", first.GetComponent<Animator>().runtimeAnimatorController.name);
+		Assert.Equal(new Vector3(1f, 0f, 2f), first.transform.position);
+		load.OnEnter(); // replaces the stored object in place
+		Engine.Step();
+		Assert.True(first == null);
+		Assert.Equal(new Vector3(1f, 0f, 2f), store.Value.transform.position);
+		MatchWorld.Run<FB2LoadObject>(a => { a.valueType = FB2LoadObject.eFrom.CharactersKey; a.valueJs = "/DB/user/characters/1"; none(a); a.replace = false; });
+		Assert.Equal("bat02", store.Value.GetComponent<Character>().batID);
+		MatchWorld.Run<FB2LoadObject>(a => { a.valueType = FB2LoadObject.eFrom.CatcherID; a.valueJs = "c01"; none(a); a.replace = false; });
+		Assert.Equal("shop0", store.Value.GetComponent<Animator>().runtimeAnimatorController.name);
+
+		// The user bats: the hitter's bat, then a new bat for the user.
+		FsmGameObject found = MatchWorld.Run<FB2GetGlobalGameObject>(a => { a.target = FB2GetGlobalGameObject.eTarget.hitter; a.type = FB2GetGlobalGameObject.eType.bat; a.store = new FsmGameObject("b"); }).store;
+		Assert.Same(Hitter.instance.character.GetEquip(Character.eEquip.bat), found.Value);
+		Assert.Equal("bat01", found.Value.name);
+		Tables.rootJson["key"] = "1";
+		MatchWorld.Run<FB2SetGlobalGameObject>(a => { a.type = FB2SetGlobalGameObject.eType.bat; a.keyJs = "/DB/key"; a.storeObject = new FsmGameObject("s"); });
+		Engine.Step();
+		Assert.Equal("bat02", Hitter.instance.character.GetEquip(Character.eEquip.bat).name);
+		Assert.Equal("1", Tables.rootJson["user"]["characters"]["0"]["bat"].Value);
+		GameObject oldCatcher = NetData.instance.playerData.catcher;
+		MatchWorld.Run<FB2SetGlobalGameObject>(a => { a.type = FB2SetGlobalGameObject.eType.catcher; a.keyJs = "/DB/user/catcher"; });
+		Engine.Step();
+		Assert.True(oldCatcher == null);
+		Assert.Equal("c00", NetData.instance.playerData.catcher.GetComponent<Catcher>().id);
+
+		GameObject enemyModel = NetData.instance.enemyData.character;
+		Tables.rootJson["enemy"]["athlete"] = "1";
+		Tables.rootJson["enemy"]["characters"]["1"] = JSONNode.Parse("{\"id\":\"h00\",\"bat\":\"0\"}");
+		MatchWorld.Run<FB2UpdatePlayerData>(a => { a.target = FB2UpdatePlayerData.eTarget.enemy; });
+		Assert.Equal("h00", NetData.instance.enemyData.athilte["id"].Value);
+		Assert.True(enemyModel != null); // only the reference is dropped
+		Assert.NotSame(enemyModel, NetData.instance.enemyData.character);
+	}
+
+	[Fact]
+	public void SkillMenuListsThePlayersSkillsAndSetsTheWeights()
+	{
+		MatchWorld.Start(false, user => { user["characters"]["0"]["skills"]["fireball"] = "3"; user["furi"] = "40"; });
+		Player.instance.ReadySend();
+		Engine.Step(2);
+		Transform pivot = UIGame.instance.skillPivot;
+		Assert.Equal("fastball,curve", string.Join(",", pivot.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name)));
+		Transform fastball = pivot.Find("fastball");
+		int level = PlayerData.user.GetSkill("fastball");
+		Assert.Equal("LV." + (level + 1), fastball.Find("lv").GetComponent<UILabel>().text);
+		Assert.Equal(Tables.instance.GetSkill("fastball")["name"].Value, fastball.Find("check/name2").GetComponent<UILabel>().text);
+		Assert.Same(PlayerData.user.skillTexList["fastball"].texture, fastball.Find("icon").GetComponent<UITexture>().mainTexture);
+		Assert.Equal("fastball", Pitcher.instance.GetSkillName()); // the first icon is selected
+		Assert.True(BallTrail.instance.IsActiveTrail);
+		Assert.True(UIGame.instance.dragButton.activeSelf); // the pitcher drags
+		Assert.False(UIGame.instance.pressButton.activeSelf);
+
+		// Specials show from a full gauge (furi 100) on, with their own level.
+		UIGame.instance.SetSpecialSkillIcon();
+		Assert.Null(pivot.Find("fireball"));
+		NetData.instance.playerData.data["furi"] = "100";
+		UIGame.instance.SetSpecialSkillIcon();
+		Assert.Equal("LV.4", pivot.Find("fireball/lv").GetComponent<UILabel>().text);
+
+		// Labels are filled once a round.
+		fastball.Find("lv").GetComponent<UILabel>().text = "x";
+		UIGame.instance.SetSkillIcon();
+		Assert.Equal("x", fastball.Find("lv").GetComponent<UILabel>().text);
+		UIGame.instance.SetChangeRound();
+		UIGame.instance.SetSkillIcon();
+		Assert.Equal("LV." + (level + 1), fastball.Find("lv").GetComponent<UILabel>().text);
+
+		UICamera.Notify(pivot.Find("curve").gameObject, "OnClick", null);
+		int curve = PlayerData.user.GetSkill("curve");
+		Assert.Equal("curve", Pitcher.instance.GetSkillName());
+		Assert.Equal(curve / 98f, Pitcher.instance.GetSkillWeight(), 5);
+		Player.instance.SetSkillWeightFromGauge(0.5f);
+		Assert.Equal(curve / 98f * 0.5f, Pitcher.instance.throwSkillWeight, 5);
+		// Not a pitching skill: the character table's value over the upgrade steps (1 / 5).
+		Player.instance.SetSkillWeightFromName("fireball");
+		Assert.Equal(0.2f, Pitcher.instance.GetSkillWeight(), 5);
+
+		Func<Action<FB2GetActSkillWeight>, float> act = set => MatchWorld.Run<FB2GetActSkillWeight>(a => { set(a); a.store = new FsmFloat("w"); }).store.Value;
+		Assert.Equal(0.2f, act(a => a.target = FB2GetActSkillWeight.Target.pitcher), 5);
+		Assert.Equal(level / 98f, MatchWorld.Run<FB2GetNormalSkillWeight>(a => { a.skillKeyJs = "fastball"; a.store = new FsmFloat("w"); }).store.Value, 5);
+		Assert.Equal(0.6f, MatchWorld.Run<FB2GetSpecialSkillWeight>(a => { a.skillKeyJs = "fireball"; a.store = new FsmFloat("w"); }).store.Value, 5);
+		Assert.Equal(0f, MatchWorld.Run<FB2GetSpecialSkillWeight>(a => { a.skillKeyJs = "homerunSwing"; a.store = new FsmFloat("w"); }).store.Value);
+		Func<FB2GetCharacterStat.eTarget, FB2GetCharacterStat.eStat, float> stat = (t, st) => MatchWorld.Run<FB2GetCharacterStat>(a => { a.target = t; a.stat = st; a.store = new FsmFloat("s"); }).store.Value;
+		Assert.Equal(PlayerData.enemy.GetStat(PlayerData.eStat.impact, "speed"), stat(FB2GetCharacterStat.eTarget.hitter, FB2GetCharacterStat.eStat.impact_speed), 5);
+		Assert.Equal(PlayerData.user.GetStat(PlayerData.eStat.power, "velocity"), stat(FB2GetCharacterStat.eTarget.pitcher, FB2GetCharacterStat.eStat.power_velocity), 5);
+		Assert.Equal(PlayerData.user.GetStat(PlayerData.eStat.pitch, "diameter"), stat(FB2GetCharacterStat.eTarget.user, FB2GetCharacterStat.eStat.pitch_diameter), 5);
+	}
+
+	[Theory]
+	[InlineData(true, "", false, UIGame.eBattingCtrl.Press)]
+	[InlineData(true, "true", false, UIGame.eBattingCtrl.Rease)]
+	[InlineData(true, "", true, UIGame.eBattingCtrl.Rease)]
+	[InlineData(false, "", false, UIGame.eBattingCtrl.Press)]
+	public void ControlTypeFollowsTheOptionAndTheLeague(bool hitter, string optionB, bool pro, UIGame.eBattingCtrl ctrl)
+	{
+		MatchWorld.Start(hitter);
+		DMDataPrefs.SetString("option/battingControlB", optionB);
+		Tables.rootJson["league"]["pro"].AsBool = pro;
+		UIGame.instance.SetControl();
+		Assert.Equal(ctrl, UIGame.instance.ctrl);
+		Assert.Equal(hitter && ctrl == UIGame.eBattingCtrl.Press, UIGame.instance.pressButton.activeSelf);
+		Assert.NotEqual(UIGame.instance.pressButton.activeSelf, UIGame.instance.dragButton.activeSelf);
+		Assert.True(UIGame.instance.touch.gameObject.activeSelf);
 	}
 }

@@ -3,14 +3,6 @@ using DMSimpleJSON;
 using UnityEngine;
 using Xunit;
 
-/// <summary>A peer's game object: it records the packets handed to it by their method.</summary>
-public class P2PProbe : MonoBehaviour
-{
-	public List<JSONNode> got = new List<JSONNode>();
-	void ppHello(JSONNode json) { got.Add(json); }
-	void ppData(JSONNode json) { got.Add(json); }
-}
-
 /// <summary>The device's side of the DMNative prefab.</summary>
 static class Dev
 {
@@ -59,10 +51,10 @@ public class P2PTests
 	public void APacketSentOnAChannelComesBackToThePeerOfItsCodeOneAFrame()
 	{
 		List<JSONNode> sent = Dev.Native();
-		P2PProbe probe = new GameObject("peer").AddComponent<P2PProbe>();
+		PPProbe probe = new GameObject("peer").AddComponent<PPProbe>();
 		DMGoogleP2P p2p = FB2Native.gpa.MakeP2P(probe.gameObject, "Chan");
-		p2p.Send("ppHello");
-		JSONNode data = JSON.Parse(p2p.MakeData("ppData"));
+		p2p.Send("ppJudgment");
+		JSONNode data = JSON.Parse(p2p.MakeData("ppBatting"));
 		data["text"] = "a \"quoted\" \\ 홈런";
 		p2p.Send(data);
 		Assert.Equal(2, sent.Count);
@@ -73,7 +65,7 @@ public class P2PTests
 			Dev.Delivers(e);
 		Assert.Empty(probe.got);
 		Engine.Step(1);
-		Assert.Equal("ppHello", probe.got[0]["method"].Value);
+		Assert.Equal("ppJudgment", probe.got[0]["method"].Value);
 		Assert.Single(probe.got);
 		Engine.Step(1);
 		Assert.Equal("a \"quoted\" \\ 홈런", probe.got[1]["text"].Value);
@@ -84,7 +76,7 @@ public class P2PTests
 	public void UnknownCodesReleasedPeersAndResetQueuesAreDropped()
 	{
 		List<JSONNode> sent = Dev.Native();
-		P2PProbe probe = new GameObject("peer").AddComponent<P2PProbe>();
+		PPProbe probe = new GameObject("peer").AddComponent<PPProbe>();
 		DMGoogleP2P kept = FB2Native.gpa.MakeP2P(probe.gameObject, "Kept");
 		GameObject gone = new GameObject("gone");
 		FB2Native.gpa.MakeP2P(gone, "Gone");
@@ -93,15 +85,15 @@ public class P2PTests
 		Assert.Null(FB2Native.gpa.GetP2P("Gone"));
 		Assert.Same(kept, FB2Native.gpa.GetP2P("Kept"));
 		foreach (string code in new[] { "Gone", "Other" })
-			Dev.Device("{\"method\":\"RecvP2P\",\"p2p\":" + DMGoogleP2P.MakeData(code, "ppHello") + "}");
+			Dev.Device("{\"method\":\"RecvP2P\",\"p2p\":" + DMGoogleP2P.MakeData(code, "ppJudgment") + "}");
 		Engine.Step(2);
 		Assert.Empty(Dev.Faults);
-		kept.Send("ppHello");
+		kept.Send("ppJudgment");
 		Dev.Delivers(sent[0]);
 		FB2Native.native.ResetP2PData();
 		Engine.Step(1);
 		Assert.Empty(probe.got);
-		Dev.Device("{\"method\":\"RecvP2P\",\"p2p\":" + DMGoogleP2P.MakeData("Kept", "ppHello") + "}");
+		Dev.Device("{\"method\":\"RecvP2P\",\"p2p\":" + DMGoogleP2P.MakeData("Kept", "ppJudgment") + "}");
 		Engine.Step(1);
 		Assert.Single(probe.got);
 	}

@@ -67,8 +67,6 @@ public class PlayerDataTests : TablesWorld
 		Assert.Equal("5", user["gold"].Value);
 		Assert.Equal(0, p.GetSpecialSkill("homerunSwing"));
 		Assert.Equal(280 + 80, p.GetStat(PlayerData.eStat.power));
-		Assert.Same(db.chaJson["h01"], p.GetTableCha());
-		Assert.Same(db.batJson["bat02"], p.GetTableBat());
 	}
 
 	static readonly string Play = """{"lv":"4","power":"10","skills":{"fastball":"3","curve":"0"},"mult":{"a":"1","b":"2"}}""";

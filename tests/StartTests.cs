@@ -26,6 +26,6 @@ public class StartTests
 		string data = World.Fresh();
 		Assert.Contains("option/vibration=(none)", Run(data));
 		World.Fresh();
-		Assert.Contains("prefs from the last run: option/vibration=true option/battingControlB=1", Run(data));
+		Assert.Contains("prefs from the last run: option/vibration=true option/battingControlB=true", Run(data));
 	}
 }

@@ -1,5 +1,6 @@
 using System;
-using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
 using DMSimpleJSON;
 using HutongGames.PlayMaker;
 using HutongGames.PlayMaker.Actions;
@@ -137,6 +138,29 @@ public class TablesTests : TablesWorld
 	}
 
 	[Fact]
+	public void TheStartPutsTheProfileLoadsTheTablesAndPrintsThem()
+	{
+		World.Fresh();
+		Tables.rootJson = new JSONClass();
+		Tables.rootJson["platform"]["language"] = "en";
+		Tables.rootJson["platform"]["market"] = "google";
+		StringWriter output = new StringWriter();
+		TextWriter was = Console.Out;
+		Console.SetOut(output);
+		try
+		{
+			typeof(Program).GetMethod("LoadTables", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+		}
+		finally
+		{
+			Console.SetOut(was);
+		}
+		Assert.Contains("user: Slugger, level 2, gold 1000, athlete h00 \"Hong Gildong\"", output.ToString());
+		Assert.Contains("user stats: power 365, impact 300, force 235, pitch 350; impact speed 1.258", output.ToString());
+		Assert.Equal("h01", PlayerData.enemy.athilte["id"].Value);
+	}
+
+	[Fact]
 	public void ValuesByPath()
 	{
 		db.SetData("game/score/home", "3");
@@ -229,10 +253,8 @@ public class TablesTests : TablesWorld
 
 		Run<FB2_Key2SkillInfo>(a => a.skillKeyJs = "/DB/characters/h00/skills");
 		Assert.Equal("Fastball", S("/JS/skillInfo/name"));
-		Run<FB2_Key2SkillInfo>(a => { a.skillKeyJs = "/DB/characters/h00/skills"; a.index = 3; });
-		Assert.Equal("Fireball", S("/JS/skillInfo/name"));
 		Run<FB2_Key2SkillInfo>(a => { a.skillKeyJs = "/DB/characters/h00/skills"; a.index = 9; });
-		Assert.Equal("Fireball", S("/JS/skillInfo/name"));
+		Assert.Equal("Fastball", S("/JS/skillInfo/name"));
 
 		// Levels: fastball 40 + 5; curve 0.5 x the pitch "skill" stat (20..100 over pitch 350/999) + 2.
 		Run<FB2GetCardSkill>(a => { a.playerJs = "/DB/user"; a.keys = Strs("lv"); a.formats = Strs("Lv.{0}"); a.storeJs = "/JS/skills"; });

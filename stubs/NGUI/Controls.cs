@@ -47,6 +47,12 @@ public class UIToggle : UIWidgetContainer
 		if (enabled)
 			value = !value;
 	}
+
+	/// <summary>Sets the value (src sends "Set" to a skill button).</summary>
+	public void Set(bool state)
+	{
+		value = state;
+	}
 }
 
 public class UIProgressBar : UIWidgetContainer

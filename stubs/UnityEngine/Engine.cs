@@ -357,7 +357,7 @@ namespace UnityEngine
 			{
 				if (d.Key > Time.time)
 					continue;
-				s_Destroys.Remove(d);
+				s_Destroys.RemoveAll(x => ReferenceEquals(x.Value, d.Value));
 				DestroyNow(d.Value);
 			}
 		}
@@ -391,11 +391,12 @@ namespace UnityEngine
 					c.m_Destroyed = true;
 				}
 				o.m_Destroyed = true;
-				s_Scene.Remove(o);
+				s_Scene.RemoveAll(x => ReferenceEquals(x, o));
 			}
 			Transform parent = go.transform.parent;
-			if (parent != null)
-				parent.m_Children.Remove(go.transform);
+			// By reference: a destroyed transform no longer equals itself (it counts as null).
+			if (!ReferenceEquals(parent, null))
+				parent.m_Children.RemoveAll(t => ReferenceEquals(t, go.transform));
 		}
 
 		static void EndComponent(Component c)
@@ -417,7 +418,7 @@ namespace UnityEngine
 			if (b != null && c.gameObject.activeInHierarchy)
 				Disable(b);
 			EndComponent(c);
-			c.gameObject.m_Components.Remove(c);
+			c.gameObject.m_Components.RemoveAll(x => ReferenceEquals(x, c));
 		}
 
 		/// <summary>Application.LoadLevel: at the end of this frame every object not kept is destroyed.</summary>

@@ -57,10 +57,9 @@ namespace UnityEngine
 
 		public override bool Equals(object other)
 		{
-			Object o = other as Object;
-			if (o == null && other != null)
+			if (other != null && !(other is Object))
 				return false;
-			return this == o;
+			return this == (Object)other;
 		}
 
 		public override int GetHashCode()

@@ -29,7 +29,7 @@ namespace UnityEngine
 			Engine.ChangeActivation(gameObject, () =>
 			{
 				if (m_Parent != null)
-					m_Parent.m_Children.Remove(this);
+					m_Parent.m_Children.RemoveAll(t => ReferenceEquals(t, this));
 				m_Parent = value;
 				if (value != null)
 					value.m_Children.Add(this);

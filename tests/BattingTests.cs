@@ -1,0 +1,172 @@
+using System.Collections.Generic;
+using System.Linq;
+using DMSimpleJSON;
+using HutongGames.PlayMaker;
+using UnityEngine;
+using Xunit;
+using static MatchWorld;
+
+public class BattingTests
+{
+	static FsmVariables Effect
+	{
+		get { return Fsm(Hitter.instance, "EffectImpact").FsmVariables; }
+	}
+
+	[Fact]
+	public void SwingGivesEmptyWithoutABallAndWhiffForABallPast()
+	{
+		Start(true);
+		Player.instance.StartGame();
+		Player.instance.ReadySend();
+		Engine.Step(2);
+		Recv("ppReadyPlayer");
+		Input.mousePosition = new Vector3(640, 360, 0);
+		UIGame.instance.TouchPress();
+		Assert.True(FallowBat.instance.enabled); // not a pro league: the guide bat follows the ball
+		Assert.True(Hitter.instance.character.GetComponent<Animator>().GetBool("Ready"));
+		UIGame.instance.TouchRelease();
+		Assert.Equal("GAME / EXAMPLE", Fsm(Hitter.instance, "EffectImpact").Fsm.LastEvent);
+		Assert.Equal(Hitter.eState.Empty, Hitter.instance.GetState());
+		Assert.Equal("ppInitPlayer,ppReadyPlayer", Methods);
+		Assert.True(Hitter.instance.character.GetComponent<Animator>().GetBool("Batting"));
+		Engine.Run(0.2f);
+		Assert.False(FallowBat.instance.enabled);
+
+		// A thrown ball that has already ended its (0 s) path is predicted past the zone: a whiff.
+		_Ball ball = Pitch("fastball", 0.5f);
+		Engine.Step(2);
+		Player.instance.IsSwing = false;
+		UIGame.instance.TouchPress();
+		UIGame.instance.TouchRelease();
+		Engine.Step(2);
+		Assert.True(Player.instance.IsSwing);
+		Assert.Equal("whiff", Effect.GetFsmString("judgment").Value);
+		Assert.Equal(-1f, Effect.FindFsmFloat("callHitTiming").Value);
+		JSONNode sent = Sent.Last();
+		Assert.Equal("ppBatting", sent["method"].Value);
+		Assert.Equal((int)Hitter.eState.Whiff, sent["state"].AsInt);
+		Hitter.Swing swing = new Hitter.Swing(sent);
+		Assert.Equal(-1000f, swing.hitBallPos.z);
+		Assert.Equal(-1f, swing.ratioY);
+		Assert.Equal(PlayerData.user.GetStat(PlayerData.eStat.impact, "speed"), swing.battingSpeed, 4);
+	}
+
+	[Fact]
+	public void HittingReplaysTheOpponentsHitAndTheBallFlies()
+	{
+		Start(false);
+		_Ball ball = Pitch("slider", 0.3f);
+		Vector3 at = ball.ballTM.position;
+		Hitter.Swing swing = new Hitter.Swing(new Vector2(0.2f, -0.1f), 1.2f, new Vector3(0.1f, 0.9f, 0.14f), new Vector3(0.3f, 0.1f, 0f), Vector3.forward, at.z, 0.4f);
+		JSONNode msg = JSONNode.Parse(Player.instance.GetComponent<DMGoogleP2P>().MakeData("ppBatting"));
+		msg["state"].AsInt = (int)Hitter.eState.Hit;
+		msg["skillName"] = "homerunSwing";
+		swing.Write(msg);
+		DMGooglePlay.instance.GooRecvP2P(msg);
+		Assert.Equal(Hitter.eState.Hit, Hitter.instance.GetState());
+		Assert.True(Fsm(Hitter.instance, "homerunSwing").enabled);
+		Assert.Equal("false", Tables.rootJson["game"]["pitchingIdle"].Value);
+		List<_Ball.eState> states = new List<_Ball.eState>();
+		ball.callbackState += (b, s) => states.Add(s);
+		Engine.Step(2);
+		Animator anim = Hitter.instance.character.GetComponent<Animator>();
+		Assert.Equal(1.2f, anim.speed);
+		Assert.Equal(0.2f, anim.GetFloat("Right"));
+		Assert.Equal("hit", Effect.GetFsmString("judgment").Value);
+		Assert.Equal("homerunSwing", Effect.GetFsmString("callSpecialSkill").Value);
+		Assert.Same(ball.gameObject, Effect.GetFsmGameObject("ballObject").Value);
+		Assert.Equal(new Vector3(0.3f, 0.1f, 0f), Effect.FindFsmVector3("callHitCollPosition").Value);
+		Assert.Equal(0.4f, Effect.FindFsmFloat("callHitTiming").Value);
+		Assert.Equal("GAME / 배팅", Fsm(Hitter.instance, "EffectImpact").Fsm.LastEvent);
+		Assert.Contains(_Ball.eState.hit, states);
+		Assert.Same(ball, Impact.instance.ball);
+
+		// The effect FSM then moves the ball to the hit point and makes it fly.
+		ball.SetHitBallPosition(new Vector3(0f, 0.9f, 0.2f));
+		Near(new Vector3(0f, 0.9f, 0.2f), ball.ballThrow.ballCoor.position);
+		JSONNode preview = JSONNode.Parse("{\"ballPosition\":[0,0.9,0.2],\"ballDirection\":[0,0,1],\"impactAngleX\":\"-30\",\"impactAngleY\":\"0\",\"impactPower\":\"144\"}");
+		Hitter.instance.ImpactFlyBall(preview);
+		Vector3 v = DMData.Json2Vector3(preview["result"]["velocity"].AsArray);
+		Assert.Equal(40f, v.magnitude, 3);
+		Assert.Equal(20f, v.y, 3);
+		Near(new Vector3(0f, 0.9f, 0.2f), ball.ballFly.transform.position);
+		ball.Fly();
+		Assert.Null(ball.ballThrow);
+		Assert.Equal(_Ball.eState.flyStart, states.Last());
+		Assert.True(_BallData.instance.ballFlyPathObj.activeSelf);
+		Assert.Same(_BallData.instance.ballFlyPathObj.transform, _BallFly.curBallTM);
+		// Nothing moves the Rigidbody (plain physics); a ground contact is what the engine would report.
+		GameObject.Find("/Ground").SendMessage("OnCollisionEnter", new Collision());
+		Assert.True(ball.ballFly.IsHitFirst);
+		Engine.Step(2);
+		Assert.Equal(1, ball.ballFly.pathHitFirst);
+	}
+
+	[Fact]
+	public void SlowMotionStopsTheSwingAtItsEnd()
+	{
+		Start(true);
+		_Ball ball = Pitch("fastball", 0.5f);
+		CharacterImpact slow = CharacterImpact.GetAdd(Hitter.instance.character);
+		Assert.Same(slow, Hitter.instance.character.GetComponent<CharacterImpact>());
+		int called = 0;
+		slow.WaitImpact(() => called++, false, 0.5f, true);
+		Engine.Step(2);
+		Play(Hitter.instance, "Hitter.Batting", 0f);
+		Engine.Step(2);
+		Assert.Equal(0, called);
+		Play(Hitter.instance, "Hitter.Batting", 0.6f);
+		Engine.Step(2);
+		Assert.Equal(1, called);
+		Assert.False(slow.enabled);
+		Assert.True(Hitter.instance.character.GetComponent<Animator>().GetBool("Stop"));
+		Assert.Equal(0.5f, Time.timeScale);
+		Assert.Equal(0.0085f, Time.fixedDeltaTime, 5);
+		Assert.Equal(1, ball.ballFlyObj.skipPath);
+
+		// Stopping the Animator too takes one more physics step.
+		slow.WaitImpact(() => called++, true, 1f, false);
+		Play(Hitter.instance, "Hitter.Batting", 0f);
+		Engine.Step(2);
+		Play(Hitter.instance, "Hitter.Batting", 0.7f);
+		Engine.Step(4);
+		Assert.Equal(2, called);
+		Assert.False(Hitter.instance.character.GetComponent<Animator>().enabled);
+		Assert.Equal(1f, Time.timeScale);
+	}
+
+	[Fact]
+	public void TouchAreaMapsTheDragAndAimsTheBatAtTheBall()
+	{
+		Start(true);
+		TouchArea area = TouchArea.instance;
+		Input.mousePosition = new Vector3(640, 360, 0);
+		area.Begin(area.UpdateBattingIcon);
+		Vector3 centre = area.batTM.position;
+		// A drag far past the area is held at its edge.
+		area.UpdateAreaAlpha(new Vector3(5000, 360, 0));
+		Assert.Equal(1f, area.areaAlpha.x, 4);
+		Assert.Equal(0f, area.areaAlpha.y, 4);
+		area.UpdateBattingIcon();
+		Assert.Equal(centre.x + 0.25f, area.batTM.position.x, 4);
+		Vector3 pos;
+		Quaternion angle;
+		area.GetCoorAndAngle(new Vector2(1f, 0f), out pos, out angle);
+		Assert.Equal(area.batTM.position, pos);
+		Assert.Equal(area.batTM.rotation.eulerAngles.z, angle.eulerAngles.z, 3);
+
+		// Auto aim: the bat goes where the ball is aimed (no random offset with a radius of 0 or less).
+		StrikeZone.instance.targetObj.localPosition = new Vector3(0.1f, 0.15f, 0f);
+		_Ball ball = Pitch("fastball", 0.5f);
+		area.BatToTarget(ball.ballThrow, -1f);
+		Assert.Equal(0.1f / 0.25f, area.areaAlpha.x, 4);
+		Assert.Equal(0.15f / 0.3f, area.areaAlpha.y, 4);
+		Assert.Equal(0.1f, area.batTM.position.x, 4);
+		Assert.Equal(0.95f, area.batTM.position.y, 4);
+		// The bat icon takes the character bat's diameter and proportions.
+		CapsuleCollider bat = Hitter.instance.character.batCollider;
+		Assert.Equal(bat.radius * 2f, area.batColl.transform.localScale.x, 5);
+		Assert.Equal(bat.height / bat.radius, area.batColl.height / area.batColl.radius, 4);
+	}
+}
