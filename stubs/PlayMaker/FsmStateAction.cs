@@ -53,14 +53,6 @@ namespace HutongGames.PlayMaker
 		{
 		}
 
-		public virtual void OnFixedUpdate()
-		{
-		}
-
-		public virtual void OnLateUpdate()
-		{
-		}
-
 		public virtual void OnExit()
 		{
 		}

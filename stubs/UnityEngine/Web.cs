@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.WWW and UnityEngine.Networking.UnityWebRequest (Unity engine): a real
-// HTTP GET with HttpClient, done in the background; a coroutine that yields the request waits
+// Stand-in for UnityEngine.WWW (Unity engine): a real HTTP GET with HttpClient, done in the background; a coroutine that yields the request waits
 // until it is done. A failure (bad host, refused connection, an HTTP error status) ends in an
 // error message, never an exception.
 using System;
@@ -20,12 +19,12 @@ namespace UnityEngine
 		internal string error;
 		internal long status;
 
-		internal HttpGet(string url, Action<HttpGet> done)
+		internal HttpGet(string url)
 		{
-			Task.Run(() => Run(url, done));
+			Task.Run(() => Run(url));
 		}
 
-		async Task Run(string url, Action<HttpGet> done)
+		async Task Run(string url)
 		{
 			try
 			{
@@ -42,8 +41,6 @@ namespace UnityEngine
 				error = m_Cancel.IsCancellationRequested ? "Request aborted" : e.Message;
 			}
 			m_Done = true;
-			if (done != null)
-				done(this);
 		}
 
 		internal bool isDone
@@ -65,7 +62,7 @@ namespace UnityEngine
 
 		public WWW(string url)
 		{
-			m_Get = new HttpGet(url, null);
+			m_Get = new HttpGet(url);
 		}
 
 		public override bool keepWaiting
@@ -116,98 +113,7 @@ namespace UnityEngine
 	}
 }
 
+// src only names this namespace (a `using` in DMPatchManager.cs); its requests go through WWW.
 namespace UnityEngine.Networking
 {
-	public class DownloadHandler
-	{
-		internal byte[] m_Data;
-
-		public byte[] data
-		{
-			get { return m_Data; }
-		}
-
-		public string text
-		{
-			get { return m_Data == null ? null : Encoding.UTF8.GetString(m_Data); }
-		}
-	}
-
-	/// <summary>Done when its request is.</summary>
-	public class UnityWebRequestAsyncOperation : AsyncOperation
-	{
-		internal UnityWebRequestAsyncOperation()
-		{
-			m_Done = false;
-		}
-	}
-
-	/// <summary>A GET, sent by SendWebRequest.</summary>
-	public class UnityWebRequest : IDisposable
-	{
-		readonly string m_Url;
-		HttpGet m_Get;
-		readonly DownloadHandler m_DownloadHandler = new DownloadHandler();
-
-		UnityWebRequest(string url)
-		{
-			m_Url = url;
-		}
-
-		public static UnityWebRequest Get(string uri)
-		{
-			return new UnityWebRequest(uri);
-		}
-
-		public UnityWebRequestAsyncOperation SendWebRequest()
-		{
-			UnityWebRequestAsyncOperation op = new UnityWebRequestAsyncOperation();
-			m_Get = new HttpGet(m_Url, get =>
-			{
-				m_DownloadHandler.m_Data = get.bytes;
-				Volatile.Write(ref op.m_Done, true);
-			});
-			return op;
-		}
-
-		public bool isDone
-		{
-			get { return m_Get != null && m_Get.isDone; }
-		}
-
-		/// <summary>Null on success; the message of the failure, or the HTTP status.</summary>
-		public string error
-		{
-			get { return isDone ? m_Get.error : null; }
-		}
-
-		/// <summary>The HTTP status; 0 until a response came.</summary>
-		public long responseCode
-		{
-			get { return isDone ? m_Get.status : 0; }
-		}
-
-		/// <summary>No response came (bad host, refused connection, aborted).</summary>
-		public bool isNetworkError
-		{
-			get { return isDone && m_Get.error != null && m_Get.status == 0; }
-		}
-
-		/// <summary>The response's status is an error (400 or above).</summary>
-		public bool isHttpError
-		{
-			get { return isDone && m_Get.status >= 400; }
-		}
-
-		public DownloadHandler downloadHandler
-		{
-			get { return m_DownloadHandler; }
-		}
-
-		public void Dispose()
-		{
-			if (m_Get != null)
-				m_Get.Abort();
-		}
-	}
 }
