@@ -1,6 +1,7 @@
 // The boot: the native bridge and the resource root come up from their prefabs, the device
 // answers the start-up handshake (as the Android side would, through CallbackJavaFunc), the
-// platform version is set, and with --patch-url the patch is checked and downloaded.
+// platform version is set, the patch manager comes up (a new version resets the patch records;
+// what an earlier run patched is read), and with --patch-url the patch is checked and downloaded.
 using System;
 using UnityEngine;
 
@@ -17,15 +18,15 @@ public static partial class Program
 		native.SetPlatform("net/1");
 		Console.WriteLine("resources: " + FB2Resources.resource.name + ", assets listed: " + FB2Resources.assetMng.GetAssetInfos().Count);
 
+		DMPatchManager patch = DMPatchManager.instance;
 		string patchUrl = Option(args, "--patch-url", null);
 		if (patchUrl != null)
-			Patch(patchUrl.EndsWith("/") ? patchUrl : patchUrl + "/");
+			Patch(patch, patchUrl.EndsWith("/") ? patchUrl : patchUrl + "/");
 		Console.WriteLine("/DB/platform: " + Tables.rootJson["platform"].ToString());
 	}
 
-	static void Patch(string url)
+	static void Patch(DMPatchManager patch, string url)
 	{
-		DMPatchManager patch = DMPatchManager.instance;
 		patch.patchUrl = url;
 		int size = -1, groups = -1, done = -1;
 		string error = null;

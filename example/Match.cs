@@ -1,5 +1,5 @@
-// The start's step for the match: the match scene's objects come up (Resources/Scenes/Game, the
-// scene's roots as its file would hold them), a match against the AI is set up as the scene's FSMs
+// The start's step for the match: the match scene comes up as the game loads it (DMResource.LoadScene;
+// its roots are Resources/Scenes/Game, as the scene's file would hold them), a match against the AI is set up as the scene's FSMs
 // would, and a few pitches are played by the player's touch calls, printing what the game shows.
 // Animation and physics are plain: where a step needs an Animator state that the controller's
 // state machine would enter, the host enters it with Animator.Play (standing for the engine).
@@ -11,16 +11,6 @@ using UnityEngine;
 
 public static partial class Program
 {
-	/// <summary>The match scene's root objects, as the scene would hold them.</summary>
-	public static void BuildMatchScene()
-	{
-		GameObject scene = (GameObject)UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scenes/Game"));
-		foreach (Transform root in scene.transform.Children())
-			root.parent = null;
-		UnityEngine.Object.DestroyImmediate(scene);
-		Engine.Step();
-	}
-
 	/// <summary>
 	/// What the match scene's FSMs do before the first pitch: the game and play records, the role,
 	/// the players, the catcher, the scene, the cameras, the skill menu and the Animators' default
@@ -28,10 +18,6 @@ public static partial class Program
 	/// </summary>
 	public static void SetupMatch(bool isHitter, bool ai)
 	{
-		// The project's global FSM variable for the fly ball (the host declares globals).
-		HutongGames.PlayMaker.FsmVariables globals = HutongGames.PlayMaker.FsmVariables.GlobalVariables;
-		if (globals.FindFsmGameObject("ballFly") == null)
-			globals.GameObjectVariables = globals.GameObjectVariables.Append(new HutongGames.PlayMaker.FsmGameObject("ballFly")).ToArray();
 		Tables.rootJson["game"] = new JSONClass();
 		Tables.rootJson["league"]["pro"] = "false";
 		Tables.rootJson["play"]["user"]["athlete"] = NetData.instance.playerData.athilte;
@@ -82,7 +68,8 @@ public static partial class Program
 
 	static partial void Match(string[] args)
 	{
-		BuildMatchScene();
+		DMResource.instance.LoadScene("Game");
+		Engine.Step(2);
 		SetupMatch(false, true);
 		List<JSONNode> sent = new List<JSONNode>();
 		DMDelagate.CallbackJson toAi = FB2Native.SendP2P;
@@ -96,8 +83,8 @@ public static partial class Program
 		Console.WriteLine("ready: readyIdle " + Tables.rootJson["game"]["readyIdle"].Value + ", skill menu " + string.Join(",", ShownSkills())
 			+ ", selected " + Pitcher.instance.GetSkillName());
 
-		// Pitch 1: the player pitches: a tap on a skill button, then press, drag, hold and release.
-		UICamera.Notify(UIGame.instance.skillPivot.Find("curve").gameObject, "OnClick", null);
+		// Pitch 1: the player pitches: a tap on the menu's last skill button, then press, drag, hold and release.
+		UICamera.Notify(UIGame.instance.skillPivot.Find(ShownSkills().Last()).gameObject, "OnClick", null);
 		Console.WriteLine("pitch 1: skill " + Pitcher.instance.GetSkillName() + " (weight " + Pitcher.instance.GetSkillWeight().ToString("0.###")
 			+ "), pitch preview playing " + BallTrail.instance.IsActiveTrail);
 		Input.mousePosition = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f);

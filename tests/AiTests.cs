@@ -29,7 +29,7 @@ public class AiTests
 	static PPProbe AiMatch(bool isHitter, params string[] fsmAiEvents)
 	{
 		MatchWorld.Tables();
-		Program.BuildMatchScene();
+		MatchWorld.Scene();
 		if (fsmAiEvents.Length > 0)
 			FsmAi(fsmAiEvents).gameObject.SetActive(true);
 		Program.SetupMatch(isHitter, true);

@@ -148,7 +148,8 @@ public class AssetTests
 			"assets/scenes/stage.json", "scene1", "scene", scene,
 			"assets/objects/box.prefab", "box1", "prefab", Box,
 			"assets/land/lightmap.exr", "tex1", "exr", "{\"type\":\"Texture2D\"}",
-			"assets/land/sky.mat", "sky1", "mat", "{\"type\":\"Material\",\"shader\":\"Skybox/6 Sided\"}");
+			"assets/land/sky.mat", "sky1", "mat", "{\"type\":\"Material\",\"shader\":\"Skybox/6 Sided\"}",
+			"assets/scenes/bare.json", "scene2", "scene", "{\"childs\":[{\"name\":\"Bare\"}]}");
 		Assert.Null(assets.GetAssetPath("scene1"));
 
 		int ends = 0;
@@ -163,6 +164,13 @@ public class AssetTests
 		Assert.Equal(0.25f, RenderSettings.ambientLight.g);
 		Assert.Equal(LightmapsMode.Single, LightmapSettings.lightmapsMode);
 		Assert.Equal("Skybox/6 Sided", RenderSettings.skybox.shader.name);
+
+		// A node with only a name, and no ambient.
+		FB2Resources.scene.LoadScene("Assets/Scenes/bare.json", true, () => ends++);
+		Assert.True(World.StepUntil(() => !FB2Resources.scene.IsLoding));
+		Engine.Step(3);
+		Assert.Equal(2, ends);
+		Assert.NotNull(GameObject.Find("/Bare"));
 	}
 
 	[Fact]
@@ -171,19 +179,22 @@ public class AssetTests
 		World.Fresh();
 		Assert.Contains("translation", FB2Resources.assetMng.LoadAsset<string>("Assets/Common/Tables/etc.json"));
 		DMResource resource = FB2Resources.resource;
+		DMNative native = FB2Native.native;
 		GameObject temp = new GameObject("temp");
+		int woken = 0, added = 0;
+		WaitScene.awkaeCallback = () => woken++;
 		resource.LoadScene("Game");
+		Assert.Null(GameObject.Find("/GameScene"));
 		Engine.Step();
 		Assert.True(temp == null);
-		Assert.True(resource != null);
+		Assert.True(resource != null && native != null);
+		Assert.Same(GameScene.instance, GameObject.Find("/GameScene").GetComponent<GameScene>());
+		Assert.Equal(1, woken);
 
-		int added = 0, woken = 0;
-		resource.AddScene("Result", () => added++);
-		Engine.Step();
+		resource.AddScene("Game", () => added++);
+		Engine.Step(3);
 		Assert.Equal(1, added);
-		WaitScene.awkaeCallback = () => woken++;
-		new GameObject("wait").AddComponent<WaitScene>();
-		new GameObject("wait2").AddComponent<WaitScene>();
+		Assert.Equal(2, GameObject.FindObjectsOfType<GameScene>().Length);
 		Assert.Equal(1, woken);
 	}
 }

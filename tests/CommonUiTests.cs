@@ -9,13 +9,10 @@ using static NguiActionTests;
 
 public class CommonUiTests
 {
-	/// <summary>The project's global FSM variable that holds the common UI (the host declares globals).</summary>
+	/// <summary>The project's global FSM variable that holds the common UI (declared in Resources/PlayMakerGlobals).</summary>
 	static FsmGameObject UiCommon()
 	{
-		FsmVariables g = FsmVariables.GlobalVariables;
-		if (g.FindFsmGameObject("uiCommon") == null)
-			g.GameObjectVariables = g.GameObjectVariables.Append(new FsmGameObject("uiCommon")).ToArray();
-		return g.FindFsmGameObject("uiCommon");
+		return FsmVariables.GlobalVariables.FindFsmGameObject("uiCommon");
 	}
 
 	static FsmVar V(object v)

@@ -308,6 +308,9 @@ public class JsonActionTests : TablesWorld
 		Put("/JS/to", """{"a":"0","o":{"x":"1","y":"3"},"arr":["o","p"],"k":"keep"}""");
 		Run<JsReplaceJs>(a => { a.jsValue = "/JS/from"; a.storeJs = "/JS/to"; });
 		Assert.Equal("""{"a":"1","o":{"x":"2","y":"3"},"arr":["n"],"k":"keep"}""", J("/JS/to").ToString());
+		Put("/JS/empty", "{}");
+		Run<JsReplaceJs>(a => { a.jsValue = "/JS/from"; a.storeJs = "/JS/empty"; });
+		Assert.Equal("""{"a":"1","o":{"x":"2"},"arr":["n"]}""", J("/JS/empty").ToString());
 		Run<JsReplaceJs>(a => { a.jsValue = "/JS/to"; a.storeJs = "/DB/copy"; });
 		Assert.Null(db.GetData("copy"));
 		Run<JsReplaceJs>(a => { a.jsValue = "/JS/from/o"; a.storeJs = "/DB/copy"; a.isNullNewStore = true; });

@@ -31,7 +31,7 @@ public class JudgementTests
 	public void FenceCountsOnlyAfterInitScene()
 	{
 		Tables();
-		Program.BuildMatchScene();
+		MatchWorld.Scene();
 		Assert.Equal("single", GameScene.instance.CaclJudgment(new Vector3(0, 0, 70)));
 		Assert.Equal("foul", GameScene.instance.CaclJudgment(new Vector3(30, 0, 20)));
 	}

@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The match scene (Resources/Scenes/Game, built as the example builds it) with the tables and the
+/// The match scene (Resources/Scenes/Game, loaded by name as the game loads it) with the tables and the
 /// two profiles, set up as the scene's FSMs would; what the Player sends over P2P is recorded.
 /// </summary>
 static class MatchWorld
@@ -40,10 +40,17 @@ static class MatchWorld
 		FB2Native.SendP2P = json => Sent.Add(DMGooglePlay.p2pDecryption(json["p2p"]));
 	}
 
+	/// <summary>The match scene comes up as the game loads it (at the end of a frame; Start in the next).</summary>
+	public static void Scene()
+	{
+		DMResource.instance.LoadScene("Game");
+		Engine.Step(2);
+	}
+
 	public static void Start(bool isHitter, Action<JSONNode> profile = null)
 	{
 		Tables(profile);
-		Program.BuildMatchScene();
+		Scene();
 		Program.SetupMatch(isHitter, false);
 	}
 

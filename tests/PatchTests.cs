@@ -8,7 +8,7 @@ using Xunit;
 public class PatchTests
 {
 	/// <summary>A group file as the patch server serves it: count, then name, length and data a file.</summary>
-	static byte[] Group(params object[] nameAndData)
+	public static byte[] Group(params object[] nameAndData)
 	{
 		MemoryStream ms = new MemoryStream();
 		BinaryWriter w = new BinaryWriter(ms);
@@ -117,14 +117,16 @@ public class PatchTests
 		Assert.StartsWith("NetError:", error);
 	}
 
-	[Fact]
-	public void AFileNameThatEscapesTheFolderIsRefused()
+	[Theory]
+	[InlineData("assets/evil.txt")]
+	[InlineData("assets/unlisted.txt")]
+	public void AFileNameThatEscapesTheFolderOrIsNotListedIsAWriteError(string fileName)
 	{
 		string dir = World.Fresh();
 		using (StaticServer server = new StaticServer())
 		{
 			server.files["DMGroupList.bytes"] = Encoding.UTF8.GetBytes("{\"assets/evil.txt\":{\"guid\":\"../evil\",\"crc\":\"1\",\"type\":\"txt\",\"group\":\"gEvil\",\"groupSize\":\"5\"}}");
-			server.files["gEvil"] = Group("assets/evil.txt", Encoding.UTF8.GetBytes("boom"));
+			server.files["gEvil"] = Group(fileName, Encoding.UTF8.GetBytes("boom"));
 			DMPatchManager patch = Manager(server.url);
 			int size, groups;
 			Check(patch, out size, out groups);

@@ -44,8 +44,9 @@ public class PlayerDataTests : TablesWorld
 		user["characters"]["0"]["stat"][1] = "-155";
 		Assert.Equal(0.6f + 0.4f * (140 / 365f) / 0.5f, p.GetStat(PlayerData.eStat.impact, "speed"), 4);
 
+		// An unknown catcher entry is swapped for c00, with no owned extras.
 		user["catcher"] = "9";
-		Assert.Equal(300, new PlayerData(user).GetStat(PlayerData.eStat.pitch));
+		Assert.Equal(340, new PlayerData(user).GetStat(PlayerData.eStat.pitch));
 	}
 
 	[Fact]

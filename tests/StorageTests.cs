@@ -150,4 +150,18 @@ public class StorageTests
 		Assert.Equal(first + 1, SA_IdFactory.NextId);
 		Assert.Equal(8, SA_IdFactory.RandomString.Length);
 	}
+
+	[Fact]
+	public void QuittingSavesThePrefsForTheNextRun()
+	{
+		string dir = World.Fresh();
+		Assert.NotNull(FB2Resources.resource);
+		DMDataPrefs.SetString("option/vibration", "false");
+		int id = SA_IdFactory.NextId;
+		Engine.Quit();
+
+		World.Fresh(dir);
+		Assert.Equal("false", DMDataPrefs.GetString("option/vibration"));
+		Assert.Equal(id + 1, SA_IdFactory.NextId);
+	}
 }

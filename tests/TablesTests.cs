@@ -137,8 +137,7 @@ public class TablesTests : TablesWorld
 		Assert.Equal(shopGold, db.GetData("shop/gold/0/count").Value);
 	}
 
-	[Fact]
-	public void TheStartPutsTheProfileLoadsTheTablesAndPrintsThem()
+	static string StartsTables(params string[] args)
 	{
 		World.Fresh();
 		Tables.rootJson = new JSONClass();
@@ -149,15 +148,27 @@ public class TablesTests : TablesWorld
 		Console.SetOut(output);
 		try
 		{
-			typeof(Program).GetMethod("LoadTables", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+			typeof(Program).GetMethod("LoadTables", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { args });
 		}
 		finally
 		{
 			Console.SetOut(was);
 		}
-		Assert.Contains("user: Slugger, level 2, gold 1000, athlete h00 \"Hong Gildong\"", output.ToString());
-		Assert.Contains("user stats: power 365, impact 300, force 235, pitch 350; impact speed 1.258", output.ToString());
+		return output.ToString();
+	}
+
+	[Fact]
+	public void TheStartPutsTheProfileLoadsTheTablesAndPrintsThem()
+	{
+		string output = StartsTables();
+		Assert.Contains("user: Slugger, level 2, gold 1000, athlete h00 \"Hong Gildong\"", output);
+		Assert.Contains("user stats: power 365, impact 300, force 235, pitch 350; impact speed 1.258", output);
 		Assert.Equal("h01", PlayerData.enemy.athilte["id"].Value);
+
+		// An athlete id that the tables lack is read as h00.
+		string profile = Path.Combine(Engine.persistentDataPath, "profile.json");
+		File.WriteAllText(profile, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "GameServer", "user.json")).Replace("\"h00\"", "\"h77\""));
+		Assert.Contains("athlete h00 \"Hong Gildong\"", StartsTables("--profile", profile));
 	}
 
 	[Fact]

@@ -8,10 +8,11 @@ using UnityEngine;
 /// <summary>A fresh engine, persistent folder and prefs cache for one test.</summary>
 static class World
 {
-	public static string Fresh()
+	/// <summary>With a folder, a new run on the folder that an earlier run used.</summary>
+	public static string Fresh(string dir = null)
 	{
 		Engine.Reset();
-		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		dir = dir ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dir);
 		Engine.persistentDataPath = dir;
 		ForgetStatic(typeof(DMDataPrefs), "_json");

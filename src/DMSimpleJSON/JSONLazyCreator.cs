@@ -9,7 +9,7 @@ namespace DMSimpleJSON
 	/// node (JSONData for a value, JSONClass for a key write or a keyed Add, JSONArray for an index
 	/// write or Add) and stores it in the parent under the key it was read with, so
 	/// root["a"]["b"].AsBool = true creates both levels. Later reads and writes through the same
-	/// placeholder go to that node.
+	/// placeholder go to that node. AsArray and AsObject create an empty container the same way.
 	/// </summary>
 	internal class JSONLazyCreator : JSONNode
 	{
@@ -131,14 +131,25 @@ namespace DMSimpleJSON
 			return IsCreated ? m_Created.Remove(aNode) : null;
 		}
 
+		// An empty container, created and attached under the missing key, as a write would.
 		public override JSONArray AsArray
 		{
-			get { return IsCreated ? m_Created.AsArray : null; }
+			get
+			{
+				if (!IsCreated)
+					Set(new JSONArray());
+				return m_Created.AsArray;
+			}
 		}
 
 		public override JSONClass AsObject
 		{
-			get { return IsCreated ? m_Created.AsObject : null; }
+			get
+			{
+				if (!IsCreated)
+					Set(new JSONClass());
+				return m_Created.AsObject;
+			}
 		}
 
 		public override string ToString()

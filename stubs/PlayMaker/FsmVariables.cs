@@ -1,5 +1,5 @@
 // Stand-in for PlayMaker's FsmVariables: an FSM's variables, an array per type, found by name
-// (null for an unknown name), and the static GlobalVariables. The host, a test or a prefab file
+// (null for an unknown name), and the static GlobalVariables. A prefab file (or the globals file)
 // declares them by setting the arrays, e.g. StringVariables = new[] { new FsmString("x") }.
 using System;
 using UnityEngine;
@@ -9,12 +9,23 @@ namespace HutongGames.PlayMaker
 	[Serializable]
 	public class FsmVariables
 	{
-		static readonly FsmVariables s_GlobalVariables = new FsmVariables();
+		static FsmVariables s_GlobalVariables;
 
-		/// <summary>The project's global variables (declared by the host).</summary>
+		/// <summary>
+		/// The project's global variables, declared in Resources/PlayMakerGlobals.json (the FSM
+		/// project's globals asset, in the prefab files' form of an FsmVariables) and read on first use.
+		/// </summary>
 		public static FsmVariables GlobalVariables
 		{
-			get { return s_GlobalVariables; }
+			get
+			{
+				if (s_GlobalVariables == null)
+				{
+					TextAsset asset = Resources.Load<TextAsset>("PlayMakerGlobals");
+					s_GlobalVariables = asset == null ? new FsmVariables() : PrefabReader.ReadObject<FsmVariables>(asset.text);
+				}
+				return s_GlobalVariables;
+			}
 		}
 
 		[field: SerializeField] public FsmFloat[] FloatVariables { get; set; } = new FsmFloat[0];

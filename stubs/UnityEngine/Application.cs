@@ -34,16 +34,16 @@ namespace UnityEngine
 
 		public static ThreadPriority backgroundLoadingPriority { get; set; }
 
-		/// <summary>No scene files: at the end of the frame every object not kept is destroyed.</summary>
+		/// <summary>At the end of the frame every object not kept is destroyed and the scene's roots (Resources/Scenes/&lt;name&gt;) come up.</summary>
 		public static void LoadLevel(string name)
 		{
 			Engine.LoadLevel(name);
 		}
 
-		/// <summary>No scene files: an additive load adds nothing and is done at once.</summary>
+		/// <summary>The scene's roots (Resources/Scenes/&lt;name&gt;) come up beside what is there at the end of the frame.</summary>
 		public static AsyncOperation LoadLevelAdditiveAsync(string levelName)
 		{
-			return new AsyncOperation();
+			return Engine.LoadLevelAdditive(levelName);
 		}
 	}
 

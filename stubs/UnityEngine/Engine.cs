@@ -17,6 +17,7 @@ namespace UnityEngine
 		static readonly List<Invocation> s_Invokes = new List<Invocation>();
 		static float s_FixedAccumulator;
 		static string s_PendingLevel;
+		static readonly List<KeyValuePair<string, AsyncOperation>> s_AdditiveLevels = new List<KeyValuePair<string, AsyncOperation>>();
 
 		class Invocation
 		{
@@ -78,6 +79,7 @@ namespace UnityEngine
 			s_Invokes.Clear();
 			s_FixedAccumulator = 0f;
 			s_PendingLevel = null;
+			s_AdditiveLevels.Clear();
 			Time.Reset();
 			Resources.ClearCache();
 			PlayerPrefs.Unload();
@@ -90,11 +92,18 @@ namespace UnityEngine
 				Messages.Call(b, "OnApplicationPause", paused, true);
 		}
 
-		/// <summary>Tells every behaviour the application quits.</summary>
+		/// <summary>
+		/// Tells every behaviour the application quits, then, as Unity does, destroys every object
+		/// (OnDisable, OnDestroy) and saves PlayerPrefs.
+		/// </summary>
 		public static void Quit()
 		{
 			foreach (MonoBehaviour b in Behaviours(false))
 				Messages.Call(b, "OnApplicationQuit", null, false);
+			foreach (GameObject go in s_Scene.ToArray())
+				if (go.transform.parent == null)
+					DestroyNow(go);
+			PlayerPrefs.Save();
 		}
 
 		static void Frame(float dt)
@@ -134,11 +143,31 @@ namespace UnityEngine
 			Input.EndFrame();
 			if (s_PendingLevel != null)
 			{
+				string level = s_PendingLevel;
 				s_PendingLevel = null;
 				foreach (GameObject go in s_Scene.ToArray())
 					if (go.transform.parent == null && !go.m_DontDestroyOnLoad)
 						DestroyNow(go);
+				BringUpLevel(level);
 			}
+			foreach (KeyValuePair<string, AsyncOperation> additive in s_AdditiveLevels.ToArray())
+			{
+				s_AdditiveLevels.Remove(additive);
+				BringUpLevel(additive.Key);
+				additive.Value.m_Done = true;
+			}
+		}
+
+		/// <summary>A scene's root objects, from Resources/Scenes/&lt;name&gt;.prefab when it is there.</summary>
+		static void BringUpLevel(string name)
+		{
+			GameObject scene = Resources.Load<GameObject>("Scenes/" + name);
+			if (scene == null)
+				return;
+			GameObject copy = (GameObject)Object.Instantiate(scene);
+			foreach (Transform root in copy.transform.m_Children.ToArray())
+				root.parent = null;
+			Object.DestroyImmediate(copy);
 		}
 
 		static void RunStarts()
@@ -421,10 +450,22 @@ namespace UnityEngine
 			c.gameObject.m_Components.RemoveAll(x => ReferenceEquals(x, c));
 		}
 
-		/// <summary>Application.LoadLevel: at the end of this frame every object not kept is destroyed.</summary>
+		/// <summary>
+		/// Application.LoadLevel: at the end of this frame every object not kept is destroyed and
+		/// the scene's roots come up.
+		/// </summary>
 		internal static void LoadLevel(string name)
 		{
 			s_PendingLevel = name;
+		}
+
+		/// <summary>Application.LoadLevelAdditiveAsync: the scene's roots come up beside what is there at the end of this frame.</summary>
+		internal static AsyncOperation LoadLevelAdditive(string name)
+		{
+			AsyncOperation operation = new AsyncOperation();
+			operation.m_Done = false;
+			s_AdditiveLevels.Add(new KeyValuePair<string, AsyncOperation>(name, operation));
+			return operation;
 		}
 	}
 }
