@@ -312,6 +312,10 @@ public class DMAssetManager :MonoBehaviour
 				{
 					assetObj =  new DMMeshSkin(guid,assetObj as DMMeshSkin.MeshSkinList);
 				}
+				else if(t == typeof(DMGif.DMStream))
+				{
+					assetObj =  new DMGif(guid,assetObj as DMGif.DMStream);
+				}
 				else if(t == typeof(Texture) || t == typeof(Texture2D) || t == typeof(Texture3D))
 				{
 					assetObj =  new DMTexture(guid,assetObj as Texture);

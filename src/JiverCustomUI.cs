@@ -317,7 +317,7 @@ public class JiverCustomUI : JiverResponder
 	{
 		Tables.rootJson["chat"] = chat = new JSONClass();
 		// A default prefix ending in '_' is used until InitLanguage picks the player's language.
-		chat["language"] = Tables.rootJson["etc"]["chatLang"]["default"].Value + "_";
+		chat["language"] = Tables.rootJson["etc"]["chatLang"]["default"][0].Value + "_";
 		chat["messages"] = new JSONArray();
 	}
 

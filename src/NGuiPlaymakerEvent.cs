@@ -3,8 +3,8 @@ using UnityEngine;
 /// <summary>
 /// Hands an NGUI click on this widget to a PlayMaker FSM: the FSM named targetFsm on targetObject
 /// (else its first FSM) gets this widget in its GameObject variable storeObject, the widget's
-/// toggle value in its bool variable storeValue, and then eventChange, or eventClick when no
-/// change event is set.
+/// toggle value in its bool variable storeValue, and then eventClick. When eventChange is set, the
+/// toggle's change (a click or a value set from code) sends it instead, with the new value.
 /// </summary>
 public class NGuiPlaymakerEvent : MonoBehaviour
 {
@@ -15,7 +15,28 @@ public class NGuiPlaymakerEvent : MonoBehaviour
 	public string storeObject = string.Empty;
 	public string storeValue = string.Empty;
 
+	void Start()
+	{
+		UIToggle toggle = GetComponent<UIToggle>();
+		if(toggle)
+		{
+			EventDelegate.Add(toggle.onChange, OnChange, false);
+		}
+	}
+
+	void OnChange()
+	{
+		if(!string.IsNullOrEmpty(eventChange))
+			Send(eventChange);
+	}
+
 	void OnClick()
+	{
+		if(string.IsNullOrEmpty(eventChange))
+			Send(eventClick);
+	}
+
+	void Send(string fsmEvent)
 	{
 		if(targetObject == null)
 			return;
@@ -39,6 +60,6 @@ public class NGuiPlaymakerEvent : MonoBehaviour
 				fsm.FsmVariables.FindFsmBool(storeValue).Value = toggle.value;
 			}
 		}
-		fsm.SendEvent(string.IsNullOrEmpty(eventChange) ? eventClick : eventChange);
+		fsm.SendEvent(fsmEvent);
 	}
 }

@@ -186,4 +186,27 @@ public class AssetTests
 		new GameObject("wait2").AddComponent<WaitScene>();
 		Assert.Equal(1, woken);
 	}
+
+	[Fact]
+	public void AGifLoadedTwiceWhileHeldComesBackBothTimes()
+	{
+		string dir = World.Fresh();
+		DMAssetManager assets = Patched(dir, "ui/anim.gif", "gif1", "gif", "GIF89a");
+		DMGif first = assets.LoadAssetFromGUID<DMGif>("gif1");
+		DMGif second = assets.LoadAssetFromGUID<DMGif>("gif1");
+		Assert.Equal(6, ((DMGif.DMStream)first.mainObj).stream.Length);
+		Assert.Same(first.mainObj, second.mainObj);
+	}
+
+	[Fact]
+	public void ABatKeepsItsOwnTextureUnderItsKeyMaterial()
+	{
+		World.Fresh();
+		Texture wood = new Texture();
+		GameObject bat = new GameObject("bat");
+		bat.AddComponent<Renderer>().sharedMaterial = new Material { mainTexture = wood };
+		DMRender.instance.SetKeyMaterial(DMGameObject.CreateGameObject(string.Empty, bat), "bat");
+		Assert.Equal("Toon/Bat", bat.GetComponent<Renderer>().sharedMaterial.shader.name);
+		Assert.Same(wood, bat.GetComponent<Renderer>().sharedMaterial.mainTexture);
+	}
 }

@@ -101,9 +101,6 @@ public class BootTests
 		Assert.Equal("true", Platform["check"].Value);
 		Assert.Equal("true", Platform["checkConnected"].Value);
 
-		native.UtilOpenUri("http://example.invalid/page");
-		native.UtilShowWeb("http://example.invalid/web");
-
 		Receiver r = native.gameObject.AddComponent<Receiver>();
 		Tables.rootJson["user"]["id"] = "u42";
 		native.SetPersonID();

@@ -313,4 +313,13 @@ public class JsonActionTests : TablesWorld
 		Run<JsReplaceJs>(a => { a.jsValue = "/JS/from/o"; a.storeJs = "/DB/copy"; a.isNullNewStore = true; });
 		Assert.Equal("""{"x":"2"}""", db.GetData("copy").ToString());
 	}
+
+	[Fact]
+	public void TimeCountShowsTheWholeDaysElapsed()
+	{
+		Put("/JS/t", """{"timeCount":"90061","long":{"timeCount":"3456000"}}""");
+		Run<JsTimeCount2TimeStr>(a => { a.jsNode = "/JS/t"; a.recursive = true; });
+		Assert.Equal("1day 1hours 1min 1second", S("/JS/t/timeStr"));
+		Assert.Equal("40day 0hours 0min 0second", S("/JS/t/long/timeStr"));
+	}
 }

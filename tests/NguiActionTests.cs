@@ -152,6 +152,7 @@ public class NguiActionTests
 		NGuiPlaymakerEvent soundEv = sound.gameObject.AddComponent<NGuiPlaymakerEvent>();
 		soundEv.storeValue = "on";
 		soundEv.eventChange = "switch";
+		Engine.Step();
 
 		NguiSetEventTarget set = Act<NguiSetEventTarget>(menu, a => { a.eventObject = G(panel.gameObject); a.targetObject = Own(menu.gameObject); a.targetFsmName = "Menu"; a.storeEventObject = new FsmGameObject("clicked"); a.eventClick = "tap"; a.resetOnExit = true; });
 		UICamera.Notify(ok.gameObject, "OnClick", null);
@@ -166,6 +167,39 @@ public class NguiActionTests
 		set.OnExit();
 		UICamera.Notify(ok.gameObject, "OnClick", null);
 		Assert.Equal(2, menu.Fsm.SentEvents.Count);
+	}
+
+	[Fact]
+	public void AToggleSendsItsChangeWithTheNewValueOnAClickAndFromCode()
+	{
+		World.Fresh();
+		PlayMakerFSM menu = Fsm("menu");
+		menu.FsmVariables.BoolVariables = new[] { new FsmBool("on") };
+		NGuiPlaymakerEvent ev = W<NGuiPlaymakerEvent>("sound"), ok = W<NGuiPlaymakerEvent>("ok");
+		UIToggle sound = ev.gameObject.AddComponent<UIToggle>();
+		ev.targetObject = ok.targetObject = menu.gameObject;
+		ev.storeValue = "on";
+		ev.eventChange = "switch";
+		ev.eventClick = ok.eventClick = "tap";
+		Engine.Step();
+		UICamera.Notify(sound.gameObject, "OnClick", null);
+		Assert.Equal("switch", menu.Fsm.LastEvent);
+		Assert.True(menu.FsmVariables.FindFsmBool("on").Value);
+		sound.value = false;
+		Assert.False(menu.FsmVariables.FindFsmBool("on").Value);
+		UICamera.Notify(ok.gameObject, "OnClick", null);
+		Assert.Equal(new[] { "switch", "switch", "tap" }, menu.Fsm.SentEvents);
+	}
+
+	[Fact]
+	public void HandingBackAClickWithNoTargetThrowsNothing()
+	{
+		World.Fresh();
+		PlayMakerFSM tutorial = Fsm("tutorial");
+		NGuiPlaymakerEvent buy = W<NGuiPlaymakerEvent>("buy");
+		NguiSetEventIntercept hold = Act<NguiSetEventIntercept>(tutorial, a => { a.targetObject = G(buy.gameObject); a.storeObject = string.Empty; a.nguiEvent = new FsmEvent("next"); a.sendTargetEvent = true; });
+		hold.OnExit();
+		Assert.Null(buy.targetObject);
 	}
 
 	[Fact]
@@ -197,6 +231,23 @@ public class NguiActionTests
 		Assert.Null(UIButton.blockWidget);
 		UICamera.Notify(buy.gameObject, "OnClick", null);
 		Assert.Equal(2, shop.Fsm.SentEvents.Count);
+	}
+
+	[Fact]
+	public void ATweenRunsOnRealTimeInSlowMotion()
+	{
+		World.Fresh();
+		PlayMakerFSM pm = Fsm("screen");
+		GameObject btn = new GameObject("btn");
+		TweenPosition move = Tween<TweenPosition>(btn);
+		move.to = new Vector3(10, 0, 0);
+		move.duration = 0.5f;
+		Time.timeScale = 0.25f;
+		NguiTweenPlay play = Act<NguiTweenPlay>(pm, a => { a.gameObject = Own(btn); a.behaviour = "TweenPosition"; a.waitFinishEvent = new FsmEvent("moved"); });
+		Engine.Run(0.5f, 0.125f);
+		play.OnUpdate();
+		Near(move.to, btn.transform.localPosition);
+		Assert.Equal("moved", pm.Fsm.LastEvent);
 	}
 
 	[Fact]

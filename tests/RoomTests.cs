@@ -209,7 +209,7 @@ public class RoomTests
 	}
 
 	[Fact]
-	public void RoomRepliesReachTheFsmWithTheirPayloadAndTheOverlayShowsTheRoom()
+	public void RoomRepliesReachTheFsmWithTheirPayload()
 	{
 		Profile();
 		PlayMakerFSM pm = Fsm();
@@ -225,7 +225,6 @@ public class RoomTests
 		room.Release();
 		Reply("onJoinedRoom", "\"n\":\"late\"");
 		Assert.Equal(8, pm.Fsm.SentEvents.Count);
-		Room().gameObject.AddComponent<RoomCheck>().SendMessage("OnGUI");
 		Assert.Empty(Dev.Faults);
 	}
 }

@@ -75,6 +75,16 @@ public class SdkWrapperTests
 	}
 
 	[Fact]
+	public void ChatStartsInTheDefaultEntrysLanguage()
+	{
+		World.Fresh();
+		Assert.NotNull(Tables.instance);
+		Tables.rootJson["etc"]["chatLang"]["default"] = JSONNode.Parse("[\"zz\",\"GB\"]");
+		On<JiverCustomUI>(out PlayMakerFSM fsm);
+		Assert.Equal("zz_", Tables.rootJson["chat"]["language"].Value);
+	}
+
+	[Fact]
 	public void ChatJoinsConnectsSendsAndDeliversThroughTheQueueInTheIdleState()
 	{
 		JiverCustomUI chat = Chat(out PlayMakerFSM fsm);

@@ -44,11 +44,6 @@ namespace DMSimpleJSON
 			set { }
 		}
 
-		/// <summary>
-		/// A node used as a key is read by its Value. Callers assign the result straight to a
-		/// JSONClass (PlayerData: data["characters"][data["athlete"]]); anything that is not an
-		/// object, a missing key included, gives null.
-		/// </summary>
 		public virtual void Add(string aKey, JSONNode aItem)
 		{
 		}

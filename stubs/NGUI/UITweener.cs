@@ -1,6 +1,7 @@
 // Stand-in for NGUI's UITweener: the base of the tweens. While enabled it moves its factor from 0
-// to 1 (or back) over duration seconds of scaled time after delay, samples its value each frame,
-// and at the end turns itself off and runs onFinished once. Linear, played once.
+// to 1 (or back) over duration seconds of unscaled time after delay, samples its value each frame,
+// and at the end turns itself off and runs onFinished once. Linear, played once. Time.timeScale is
+// ignored, as NGUI's tweens ignore it by default.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -25,7 +26,7 @@ public abstract class UITweener : MonoBehaviour
 
 	void Update()
 	{
-		float delta = Time.deltaTime;
+		float delta = Time.unscaledDeltaTime;
 		if (!m_Begun)
 		{
 			m_Begun = true;

@@ -46,9 +46,11 @@ public class PlayMakerFSM : MonoBehaviour
 		Fsm.Event(eventName);
 	}
 
-	/// <summary>The first PlayMakerFSM on the GameObject whose FSM has the name; null if none.</summary>
+	/// <summary>The first PlayMakerFSM on the GameObject whose FSM has the name; null if none or no GameObject.</summary>
 	public static PlayMakerFSM FindFsmOnGameObject(GameObject go, string fsmName)
 	{
+		if (go == null)
+			return null;
 		foreach (PlayMakerFSM fsm in go.GetComponents<PlayMakerFSM>())
 			if (fsm.FsmName == fsmName)
 				return fsm;

@@ -12,7 +12,6 @@ namespace UnityEngine
 		{
 			public Dictionary<string, string> s { get; set; } = new Dictionary<string, string>();
 			public Dictionary<string, int> i { get; set; } = new Dictionary<string, int>();
-			public Dictionary<string, float> f { get; set; } = new Dictionary<string, float>();
 		}
 
 		static Store s_Store;
@@ -49,7 +48,7 @@ namespace UnityEngine
 
 		public static bool HasKey(string key)
 		{
-			return store.s.ContainsKey(key) || store.i.ContainsKey(key) || store.f.ContainsKey(key);
+			return store.s.ContainsKey(key) || store.i.ContainsKey(key);
 		}
 
 		public static void DeleteAll()
@@ -67,7 +66,6 @@ namespace UnityEngine
 		{
 			store.s.Remove(key);
 			store.i.Remove(key);
-			store.f.Remove(key);
 		}
 
 		public static string GetString(string key, string defaultValue)

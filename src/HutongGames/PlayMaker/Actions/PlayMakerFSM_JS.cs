@@ -877,13 +877,12 @@ namespace HutongGames.PlayMaker.Actions {
         void TimeCount2TimeStr(JSONClass json, string key, string store, bool recursive) {
 
             if (json.ContainsKey(key)) {
-                // A DateTime built from the span's ticks starts at day 1, not day 0. That is why
-                // Day > 1 is the test for a full day having elapsed.
                 DateTime dt = new DateTime(TimeSpan.FromSeconds(json[key].AsInt).Ticks);
-                // dt.Day is a calendar day, so it counts one more than the number of whole days
-                // elapsed. 90061 seconds gives Day 2, Hour 1, Minute 1, Second 1.
-                if (dt.Day > 1) {
-                    json[store] = string.Format(format0, dt.Day, dt.Hour, dt.Minute, dt.Second);
+                // The whole days elapsed; dt's hour, minute and second are the rest of the day.
+                // 90061 seconds gives 1 day, 1 hour, 1 minute, 1 second.
+                long days = dt.Ticks / TimeSpan.TicksPerDay;
+                if (days > 0) {
+                    json[store] = string.Format(format0, days, dt.Hour, dt.Minute, dt.Second);
                 } else if (dt.Hour > 0) {
                     json[store] = string.Format(format1, dt.Hour, dt.Minute, dt.Second);
                 } else if (dt.Minute > 0) {
