@@ -26,16 +26,15 @@ public class PlayerData
 
     Dictionary<string, DMTexture> _skillTexList;
     /// <summary>
-    /// The icon texture of each skill of the match athlete, by skill name, loaded on first use.
+    /// The icon texture of each skill of the match athlete, by skill name; a skill not loaded yet
+    /// (a later match's athlete) is loaded when the list is asked for.
     /// </summary>
     public Dictionary<string, DMTexture> skillTexList {
         get {
-            if (_skillTexList == null) {
-                _skillTexList = new Dictionary<string, DMTexture>();
-                foreach (var skill in playJs["athlete"]["skills"].AsObject.Dict) {
-                    JSONNode skillJson = Tables.instance.GetSkill(skill.Key);
-                    if (skillJson != null) _skillTexList[skill.Key] = FB2Resources.assetMng.LoadAsset<DMTexture>(skillJson["icon"].Value);
-                }
+            if (_skillTexList == null) _skillTexList = new Dictionary<string, DMTexture>();
+            foreach (var skill in playJs["athlete"]["skills"].AsObject.Dict) {
+                JSONNode skillJson = Tables.instance.GetSkill(skill.Key);
+                if (skillJson != null && !_skillTexList.ContainsKey(skill.Key)) _skillTexList[skill.Key] = FB2Resources.assetMng.LoadAsset<DMTexture>(skillJson["icon"].Value);
             }
             return _skillTexList;
         }

@@ -161,7 +161,7 @@ public class MatchSetupTests
 		Character c = go.GetComponent<Character>();
 		Assert.Equal("h01", go.name);
 		Assert.Equal(new[] { "face01", "hair01", "over01", "under01", "hand01", "shoes01", "band01" }, Parts(go));
-		Assert.Equal("Toon/Character", go.GetComponent<SkinnedMeshRenderer>().sharedMaterial.shader.name);
+		Assert.Equal("Toon/Skin", go.GetComponent<SkinnedMeshRenderer>().sharedMaterial.shader.name);
 		Assert.Equal("pivot_ballLeft", c.GetPivot(Character.eEquip.ball).name); // left-handed
 		Assert.Equal("GAME / LeftHand", go.GetComponent<PlayMakerFSM>().Fsm.LastEvent);
 		GameObject bat = c.GetEquip(Character.eEquip.bat);
@@ -288,6 +288,38 @@ public class MatchSetupTests
 		Assert.Equal(PlayerData.enemy.GetStat(PlayerData.eStat.impact, "speed"), stat(FB2GetCharacterStat.eTarget.hitter, FB2GetCharacterStat.eStat.impact_speed), 5);
 		Assert.Equal(PlayerData.user.GetStat(PlayerData.eStat.power, "velocity"), stat(FB2GetCharacterStat.eTarget.pitcher, FB2GetCharacterStat.eStat.power_velocity), 5);
 		Assert.Equal(PlayerData.user.GetStat(PlayerData.eStat.pitch, "diameter"), stat(FB2GetCharacterStat.eTarget.user, FB2GetCharacterStat.eStat.pitch_diameter), 5);
+	}
+
+	[Fact]
+	public void TheNextMatchWithAnotherAthleteShowsItsSkillIcons()
+	{
+		MatchWorld.Start(false, user => user["characters"]["1"]["skills"]["fork"] = "1");
+		Player.instance.ReadySend();
+		Engine.Step(2);
+		// The lobby picks the other athlete; the match scene comes up again for the next match.
+		Tables.rootJson["user"]["athlete"] = "1";
+		MatchWorld.Run<FB2UpdatePlayerData>(a => a.target = FB2UpdatePlayerData.eTarget.user);
+		FB2Resources.resource.LoadScene("Game");
+		Engine.Step();
+		Program.BuildMatchScene();
+		Program.SetupMatch(false, false);
+		Player.instance.ReadySend();
+		Engine.Step(2);
+		Transform fork = UIGame.instance.skillPivot.Find("fork");
+		Assert.True(fork.gameObject.activeSelf);
+		Assert.Equal("fork", PlayerData.user.skillTexList["fork"].texture.name);
+		Assert.Same(PlayerData.user.skillTexList["fork"].texture, fork.Find("icon").GetComponent<UITexture>().mainTexture);
+	}
+
+	[Fact]
+	public void TheCostumeColoursReachTheHairAndSkinOfEachModel()
+	{
+		MatchWorld.Start(true);
+		Func<GameObject, string, Color> color = (go, part) => go.GetComponent<SkinnedMeshRenderer>().sharedMaterials.Single(m => m.name == part).color;
+		Assert.Equal(new Color(0.2f, 0.1f, 0.05f, 1f), color(NetData.instance.playerData.character, "hair00"));
+		Assert.Equal(new Color(0.1f, 0.1f, 0.1f, 1f), color(NetData.instance.enemyData.character, "hair01")); // each model keeps its own
+		Assert.Equal(new Color(0.85f, 0.7f, 0.55f, 1f), color(NetData.instance.enemyData.character, "face01"));
+		Assert.Equal(new Color(0.9f, 0.75f, 0.6f, 1f), color(NetData.instance.playerData.catcher, "face00"));
 	}
 
 	[Theory]

@@ -53,6 +53,12 @@ namespace UnityEngine
 			(down ? Input.s_ButtonsDown : Input.s_ButtonsUp).Add(button);
 		}
 
+		/// <summary>The GUI button with this text is pressed in the next frame's GUI pass.</summary>
+		public static void PressButton(string text)
+		{
+			GUI.s_Pressed = text;
+		}
+
 		/// <summary>Runs frames of dt seconds (unscaled) each.</summary>
 		public static void Step(int frames = 1, float dt = 1f / 60f)
 		{
@@ -129,6 +135,10 @@ namespace UnityEngine
 				if (b.m_Started)
 					Messages.Call(b, "LateUpdate", null, false);
 			RunDestroys();
+			foreach (MonoBehaviour b in Behaviours(true))
+				if (b.m_Started)
+					Messages.Call(b, "OnGUI", null, false);
+			GUI.s_Pressed = null;
 			RunCoroutines(Coroutine.Phase.EndOfFrame);
 			RunDestroys();
 			Input.EndFrame();

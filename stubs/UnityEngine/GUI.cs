@@ -1,14 +1,22 @@
-// Stand-in for Unity's immediate-mode GUI and gizmos (Unity engine): nothing is drawn and no
-// one clicks, so a button is never pressed and a field or slider returns the value it shows.
+// Stand-in for Unity's immediate-mode GUI and gizmos (Unity engine): nothing is drawn. The
+// engine calls OnGUI once a frame; a button that the host pressed by its text (Engine.PressButton)
+// is pressed in that pass, and a field or slider returns the value it shows.
 namespace UnityEngine
 {
 	public static class GUI
 	{
 		public delegate void WindowFunction(int id);
 
+		/// <summary>The text of the button the host pressed for this frame's GUI pass.</summary>
+		internal static string s_Pressed;
+
+		/// <summary>True once, for the first button drawn with the pressed text.</summary>
 		public static bool Button(Rect position, string text)
 		{
-			return false;
+			if (s_Pressed == null || s_Pressed != text)
+				return false;
+			s_Pressed = null;
+			return true;
 		}
 
 		public static string TextField(Rect position, string text)
