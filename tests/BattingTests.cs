@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DMSimpleJSON;
 using HutongGames.PlayMaker;
+using HutongGames.PlayMaker.Actions;
 using UnityEngine;
 using Xunit;
 using static MatchWorld;
@@ -14,7 +15,7 @@ public class BattingTests
 	}
 
 	[Fact]
-	public void SwingGivesEmptyWithoutABallAndWhiffForABallPast()
+	public void SwingGivesEmptyWithoutABallAndWhiffTooEarlyOrTooLate()
 	{
 		Start(true);
 		Player.instance.StartGame();
@@ -33,23 +34,99 @@ public class BattingTests
 		Engine.Run(0.2f);
 		Assert.False(FallowBat.instance.enabled);
 
-		// A thrown ball that has already ended its (0 s) path is predicted past the zone: a whiff.
+		// A swing as the ball leaves the hand finds it still far ahead of the zone: a whiff, early.
 		_Ball ball = Pitch("fastball", 0.5f);
-		Engine.Step(2);
 		Player.instance.IsSwing = false;
 		UIGame.instance.TouchPress();
 		UIGame.instance.TouchRelease();
-		Engine.Step(2);
+		Engine.Step(3);
 		Assert.True(Player.instance.IsSwing);
 		Assert.Equal("whiff", Effect.GetFsmString("judgment").Value);
-		Assert.Equal(-1f, Effect.FindFsmFloat("callHitTiming").Value);
+		Assert.Equal(1f, Effect.FindFsmFloat("callHitTiming").Value);
 		JSONNode sent = Sent.Last();
 		Assert.Equal("ppBatting", sent["method"].Value);
 		Assert.Equal((int)Hitter.eState.Whiff, sent["state"].AsInt);
 		Hitter.Swing swing = new Hitter.Swing(sent);
-		Assert.Equal(-1000f, swing.hitBallPos.z);
-		Assert.Equal(-1f, swing.ratioY);
+		Assert.True(swing.hitBallPos.z > 0.6f);
 		Assert.Equal(PlayerData.user.GetStat(PlayerData.eStat.impact, "speed"), swing.battingSpeed, 4);
+
+		// Once the catcher holds it, the swing is late: a whiff behind the zone.
+		ToTheCatcher(ball);
+		Player.instance.IsSwing = false;
+		UIGame.instance.TouchPress();
+		UIGame.instance.TouchRelease();
+		Engine.Step(3);
+		Assert.Equal(-1f, new Hitter.Swing(Sent.Last()).ratioY);
+		Assert.Equal(-1f, Effect.FindFsmFloat("callHitTiming").Value);
+	}
+
+	[Fact]
+	public void ASwingTimedOnThePitchWithTheBatOnItHits()
+	{
+		Start(true);
+		Player.instance.StartGame();
+		Player.instance.ReadySend();
+		Engine.Step(2);
+		Recv("ppReadyPlayer");
+		StrikeZone.instance.targetObj.localPosition = new Vector3(0.15f, -0.2f, 0f);
+		_Ball ball = Pitch("slider", 0.5f);
+		TouchArea.instance.BatToTarget(ball.ballThrow, 0f);
+		UIGame.instance.TouchPress();
+		// The guide bat starts in the middle and follows the ball towards the aimed bat.
+		Transform guide = FallowBat.instance.transform, bat = TouchArea.instance.batTM;
+		float from = (guide.position - bat.position).magnitude;
+		Engine.Run(0.2f);
+		Assert.InRange((guide.position - bat.position).magnitude, 0f, from * 0.8f);
+		Program.TimedSwing(ball);
+
+		JSONNode sent = Sent.Last();
+		Assert.Equal("ppBatting", sent["method"].Value);
+		Assert.Equal((int)Hitter.eState.Hit, sent["state"].AsInt);
+		Hitter.Swing swing = new Hitter.Swing(sent);
+		Assert.InRange(swing.ratioY, -1f, 1f);
+		Assert.True(swing.hitNormal.z > 0.9f); // the bat's face, towards the field
+		Assert.Equal("hit", Effect.GetFsmString("judgment").Value);
+		Assert.Equal(swing.hitPoint, Effect.FindFsmVector3("callHitCollPosition").Value);
+		Assert.Equal(swing.hitNormal, Effect.FindFsmVector3("callHitCollNormal").Value);
+		Assert.Same(ball, Impact.instance.ball);
+		Assert.False(ball.ballThrow.IsThrowActive);
+	}
+
+	/// <summary>
+	/// A hit ball, put at the hit point and launched as the effect FSM does, rises, falls, lands and
+	/// stops by the physics step (each state once, in order, and WaitThrowFixed finishes on it);
+	/// where it first came down is judged.
+	/// </summary>
+	[Theory]
+	[InlineData(0f, 110f, "homerun")]
+	[InlineData(0f, 70f, "single")]
+	[InlineData(60f, 90f, "foul")]
+	public void AHitBallFliesLandsStopsAndIsJudgedWhereItLands(float yaw, float power, string judgment)
+	{
+		Start(false);
+		_Ball ball = Pitch("fastball", 0.5f);
+		List<_Ball.eState> states = new List<_Ball.eState>();
+		ball.callbackState += (b, s) => states.Add(s);
+		_Ball.eState[] fly = { _Ball.eState.flyFalldownFirst, _Ball.eState.hitLandFirst, _Ball.eState.flyEnd };
+		WaitThrowFixed[] waits = fly.Select(s => Run<WaitThrowFixed>(a => { a.state = new[] { (int)s }; a.finishEvent = new FsmEvent("done"); })).ToArray();
+		ball.SetHitBallPosition(new Vector3(0f, 0.9f, 0.1f));
+		ball.MakeFly(new Vector3(0f, 0.9f, 0.1f), Vector3.forward, new Vector2(-25f, yaw), power);
+		ball.Fly();
+		string judged = null;
+		ball.callbackState += (b, s) =>
+		{
+			if (s == _Ball.eState.hitLandFirst)
+				judged = Run<FB2GroundJudgment>(a => { a.gameObject = new FsmOwnerDefault(); a.store = new FsmString("j"); }, _BallFly.curBallTM.gameObject).store.Value;
+		};
+		Assert.True(World.StepUntil(() => states.Contains(_Ball.eState.flyEnd)));
+		Assert.Equal(fly, states.Where(s => fly.Contains(s)));
+		Assert.All(waits, w => Assert.Equal("done", w.Fsm.LastEvent));
+		Assert.True(ball.ballFly.pathFallDown < ball.ballFly.pathHitFirst);
+		Vector3 landed = ball.ballFly.pathWay[ball.ballFly.pathHitFirst].coor;
+		Assert.InRange(landed.y, 0f, 0.1f);
+		Assert.Equal(judgment, judged);
+		Assert.Equal(judgment, GameScene.instance.CaclJudgment(landed));
+		Assert.True(ball.ballFly.GetComponent<Rigidbody>().velocity.magnitude < ball.ballFly.stopVelocity);
 	}
 
 	[Fact]
@@ -96,11 +173,6 @@ public class BattingTests
 		Assert.Equal(_Ball.eState.flyStart, states.Last());
 		Assert.True(_BallData.instance.ballFlyPathObj.activeSelf);
 		Assert.Same(_BallData.instance.ballFlyPathObj.transform, _BallFly.curBallTM);
-		// Nothing moves the Rigidbody (plain physics); a ground contact is what the engine would report.
-		GameObject.Find("/Ground").SendMessage("OnCollisionEnter", new Collision());
-		Assert.True(ball.ballFly.IsHitFirst);
-		Engine.Step(2);
-		Assert.Equal(1, ball.ballFly.pathHitFirst);
 	}
 
 	[Fact]

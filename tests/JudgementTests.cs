@@ -68,8 +68,8 @@ public class JudgementTests
 			zone.IsBallCheck(json);
 			Assert.Equal((!strike).ToString(), json["isBall"].Value);
 		}
-		Assert.Equal(0.5f, zone.GetRatioFromDistance(0.125f), 4);
-		Assert.Equal(-2f, zone.GetRatioFromDistance(-0.5f), 4);
+		Assert.Equal(0.5f, zone.GetRatioFromDistance(0.3f), 4);
+		Assert.Equal(-2f, zone.GetRatioFromDistance(-1.2f), 4);
 		zone.Show(false);
 		Assert.False(zone.transform.Find("StrikeZone_00").gameObject.activeSelf);
 		// The impact effect samples strike or ball.
@@ -90,26 +90,6 @@ public class JudgementTests
 		Near(new Vector3(0.1f, 0.9f, 0.05f), mark.transform.position); // the hitter's side
 		Engine.Run(5.1f);
 		Assert.False(mark.activeSelf);
-	}
-
-	[Fact]
-	public void CatcherCatchesTheBallThatReachesIt()
-	{
-		Start(true);
-		Transform catcher = Catching.instance.GetComponentInChildren<Catcher>().transform;
-		_Ball ball = Pitch("fastball", 0.5f, Catching.instance.transform.position + new Vector3(0f, 0.8f, 0.3f));
-		Animator anim = catcher.GetComponent<Animator>();
-		Assert.True(anim.GetBool("Ready"));
-		Assert.True(anim.GetBool("Catching"));
-		Assert.InRange(anim.GetFloat("Y"), -1f, 1f);
-		Assert.False(Catching.instance.IsCatching);
-		Engine.Step(2);
-		Assert.True(Catching.instance.IsCatching);
-		Transform held = catcher.GetComponent<Catcher>().pivotBall.GetChild(0);
-		PlayMakerFSM fsm = Catching.instance.GetComponent<PlayMakerFSM>();
-		Assert.Equal("GAME / CATCH BALL", fsm.Fsm.LastEvent);
-		Assert.Same(held.gameObject, fsm.FsmVariables.FindFsmGameObject("callBallObject").Value);
-		Assert.Same(ball.ballThrow.ballCoor, held);
 	}
 
 	[Theory]

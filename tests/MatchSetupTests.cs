@@ -119,10 +119,18 @@ static class MatchWorld
 		return ball;
 	}
 
-	/// <summary>The release, which the pitching clip would give (see Program.ReleasePitch).</summary>
+	/// <summary>The release: frames run until the pitching clip's time reaches the throw time.</summary>
 	public static void Release()
 	{
-		Program.ReleasePitch();
+		Assert.True(World.StepUntil(() => !Pitching.instance.enabled));
+	}
+
+	/// <summary>Frames run until the thrown ball's path ends (at the catcher, or at the clip's end).</summary>
+	public static void ToTheCatcher(_Ball ball)
+	{
+		_BallThrow thrown = ball.ballThrow;
+		while (thrown && thrown.IsAnimation)
+			Engine.Step();
 	}
 }
 

@@ -45,13 +45,47 @@ public class PitchingTests
 		Assert.True(ball.ballThrow.IsThrowActive);
 		Assert.Equal(132.5f, ball.ballThrow.curSpeedKm, 3);
 		Assert.True(Catching.instance.GetComponentInChildren<Animator>().GetBool("Catching"));
-		// The placeholder clips are 0 s long, so the throw ends at the next physics step.
-		Engine.Step(2);
-		Assert.Equal("throwEnd", seen.Last());
+		ToTheCatcher(ball);
 		Play(Pitcher.instance, "Pitcher.PitchingIdle");
 		Engine.Step();
 		Assert.Equal("EndMotion", seen.Last());
 		Assert.Null(Pitching.instance.callback);
+	}
+
+	/// <summary>
+	/// A pitch flies from the hand through the aimed point at the plate, within the ball's radius,
+	/// on to the catcher, who catches it: each skill at either end of its weight.
+	/// </summary>
+	[Theory]
+	[InlineData("curve", 0f)]
+	[InlineData("curve", 1f)]
+	[InlineData("slider", 0f)]
+	[InlineData("slider", 1f)]
+	public void APitchPassesThroughTheAimAndTheCatcherCatchesIt(string skill, float weight)
+	{
+		Start(true);
+		StrikeZone.instance.targetObj.localPosition = new Vector3(0.15f, -0.2f, 0f);
+		Vector3 aim = StrikeZone.instance.targetObj.position;
+		Time.fixedDeltaTime = 0.004f; // fine steps, so that the ball is seen on both sides of the plate
+		_BallThrow thrown = Pitch(skill, weight).ballThrow;
+		List<Vector3> path = new List<Vector3>();
+		for (int frame = 0; frame < 1000 && !Catching.instance.IsCatching; frame++)
+		{
+			path.Add(thrown.ballCoorPivot.position);
+			Engine.Step(1, 0.004f);
+		}
+		int i = path.FindIndex(p => p.z <= aim.z);
+		Vector3 crossing = Vector3.Lerp(path[i - 1], path[i], (path[i - 1].z - aim.z) / (path[i - 1].z - path[i].z));
+		Assert.InRange((crossing - aim).magnitude, 0f, thrown.ballCoor.GetComponent<SphereCollider>().radius);
+
+		Catcher catcher = Catching.instance.GetComponentInChildren<Catcher>();
+		Animator anim = catcher.GetComponent<Animator>();
+		Assert.True(anim.GetBool("Ready") && anim.GetBool("Catching"));
+		Assert.InRange(anim.GetFloat("Y"), -1f, 1f);
+		PlayMakerFSM fsm = Catching.instance.GetComponent<PlayMakerFSM>();
+		Assert.Equal("GAME / CATCH BALL", fsm.Fsm.LastEvent);
+		Assert.Same(thrown.ballCoor.gameObject, fsm.FsmVariables.FindFsmGameObject("callBallObject").Value);
+		Assert.Same(catcher.pivotBall, thrown.ballCoor.parent);
 	}
 
 	[Fact]

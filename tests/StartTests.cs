@@ -62,6 +62,6 @@ public class StartTests
 		string output = Run(dir, "--profile", Path.Combine(dir, "profile.json"));
 		Assert.Contains("athlete h01 \"Kim Younghee\"", output);
 		Assert.Contains("skill menu slider, selected slider", output);
-		Assert.Contains("judgment of a ball landing at (0.0, 0.0, 70.0): homerun", output);
+		Assert.Contains("judgment of where it landed: ", output);
 	}
 }

@@ -90,8 +90,8 @@ public class TurnProtocolTests
 		// Outside the pro league the bat is aimed at the ball; the press control gets ready.
 		Assert.NotEqual(Vector2.zero, TouchArea.instance.areaAlpha);
 		Assert.True(UIGame.instance.IsDisableBattingSkill);
-		Engine.Step(2); // the throw ends: the ball is hidden until the no-swing report
-		Assert.False(ball.ballThrow.ballCoor.GetComponent<Renderer>().enabled);
+		ToTheCatcher(ball); // the throw ends at the catcher; the no-swing report waits
+		Assert.True(Catching.instance.IsCatching);
 		Assert.Equal("ppInitPlayer,ppReadyPlayer", Methods);
 		Engine.Run(0.6f);
 		Assert.Equal("ppBatting", Sent.Last()["method"].Value);
@@ -203,6 +203,14 @@ public class TurnProtocolTests
 		Assert.Equal(220f, t.curSpeedKm, 3);
 		Near(Pitcher.instance.transform.position + new Vector3(0f, 1.2f, 0f), trail.transform.position);
 		Assert.Equal(trail.trailColor, t.ballCoor.GetComponent<TrailRenderer>().material.color);
+		// The preview ball flies its path to the plate and ends there, then the preview replays.
+		List<_Ball.eState> seen = new List<_Ball.eState>();
+		trail.callbackState += (b, s) => seen.Add(s);
+		World.StepUntil(() => seen.Contains(_Ball.eState.throwEnd), 2);
+		Assert.False(t.IsThrowActive);
+		Assert.True(t.ballCoor.position.z <= 0f);
+		Engine.Run(trail.replayTime);
+		Assert.True(t.IsThrowActive);
 		trail.Stop();
 		Assert.False(trail.IsActiveTrail);
 		Assert.False(trail.gameObject.activeSelf);
@@ -239,7 +247,8 @@ public class TurnProtocolTests
 		scene.OnUpdate();
 		Assert.Same(ball.ballThrow.ballCoor.gameObject, scene.store.Value);
 		Assert.Null(end.Fsm.LastEvent);
-		Engine.Step(3);
+		ToTheCatcher(ball);
+		Engine.Step();
 		Assert.Equal("done", end.Fsm.LastEvent); // through the ball's callback
 
 		ball.MakeFly(new Vector3(0f, 1f, 0.5f), Vector3.forward, new Vector2(-20f, 5f), 120f);
@@ -391,6 +400,9 @@ public class TurnProtocolTests
 		Engine.Step(2);
 		Release();
 		Assert.Equal("slider", _Ball.curBall.ballThrow.actSkill.key);
+		ToTheCatcher(_Ball.curBall);
+		Assert.False(pitching.enabled); // the catcher waits for the hitter
+		Hitter.instance.Hitting(Hitter.eState.Whiff, new Hitter.Swing());
 		Engine.Step(3);
 		Assert.True(pitching.enabled); // after the throw ends
 		Assert.Null(_Ball.curBall);

@@ -1,8 +1,9 @@
 // Stand-in for Unity's animation components (Unity engine): the legacy Animation with its
-// AnimationStates, and the Animator with its parameters and current state. No curves are
-// sampled and there is no state machine: a legacy state's time runs on game time at its speed
-// (a clip that is not looped stops at its end); the Animator keeps the state last played and
-// its normalized time as set.
+// AnimationStates, and the Animator with its parameters and current state. A legacy state's time
+// runs on game time at its speed (a clip that is not looped stops at its end), and each playing
+// state's clip is written into the transform every frame (at the physics step with
+// animatePhysics). There is no state machine: the Animator keeps the state last played, whose
+// normalized time runs with time and speed over the length of the controller's clip for it.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -243,6 +244,16 @@ namespace UnityEngine
 		{
 			return States().ToArray().GetEnumerator();
 		}
+
+		/// <summary>The engine's animation pass: each playing state's clip written at its time.</summary>
+		internal static void SampleAll(bool physics)
+		{
+			foreach (Animation a in Engine.FindObjects(typeof(Animation)))
+				if (a.enabled && a.m_AnimatePhysics == physics)
+					foreach (AnimationState s in a.m_States.ToArray())
+						if (s.m_Clip != null && s.enabled)
+							s.m_Clip.Sample(a.transform, s.time);
+		}
 	}
 
 	/// <summary>The state of an Animator layer: its name's hash and the normalized time.</summary>
@@ -274,8 +285,8 @@ namespace UnityEngine
 
 	/// <summary>
 	/// Keeps its parameters and the state last played (with Play, the host standing in for the
-	/// state machine, which is a scene asset) with its normalized time; the current clip is the
-	/// controller's clip named as the state, if the controller lists one.
+	/// state machine, which is a scene asset); the current clip is the one the controller lists
+	/// for that state, and the state's normalized time runs over its length.
 	/// </summary>
 	public class Animator : Behaviour
 	{
@@ -390,22 +401,36 @@ namespace UnityEngine
 			return info;
 		}
 
+		RuntimeAnimatorController.State Current
+		{
+			get { return m_State != null && m_Controller != null ? m_Controller.Find(m_State) : null; }
+		}
+
 		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex)
 		{
-			if (m_State != null && m_Controller != null)
+			RuntimeAnimatorController.State state = Current;
+			if (state == null)
+				return new AnimatorClipInfo[0];
+			AnimatorClipInfo info = new AnimatorClipInfo();
+			info.m_Clip = state.m_Clip;
+			return new AnimatorClipInfo[] { info };
+		}
+
+		/// <summary>
+		/// The engine's pass: enabled Animators move their state on by the time passed (at the
+		/// physics step with AnimatePhysics, else each frame, unscaled with UnscaledTime) times speed.
+		/// </summary>
+		internal static void AdvanceAll(bool physics)
+		{
+			foreach (Animator a in Engine.FindObjects(typeof(Animator)))
 			{
-				string shortName = m_State.Substring(m_State.LastIndexOf('.') + 1);
-				foreach (AnimationClip c in m_Controller.animationClips)
-				{
-					if (c != null && (c.name == m_State || c.name == shortName))
-					{
-						AnimatorClipInfo info = new AnimatorClipInfo();
-						info.m_Clip = c;
-						return new AnimatorClipInfo[] { info };
-					}
-				}
+				if (!a.enabled || (a.m_UpdateMode == AnimatorUpdateMode.AnimatePhysics) != physics)
+					continue;
+				RuntimeAnimatorController.State state = a.Current;
+				float dt = a.m_UpdateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
+				if (state != null && state.length > 0f)
+					a.m_NormalizedTime += dt * a.m_Speed / state.length;
 			}
-			return new AnimatorClipInfo[0];
 		}
 	}
 }

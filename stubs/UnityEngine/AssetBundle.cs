@@ -1,7 +1,9 @@
 // Stand-in for UnityEngine.AssetBundle (Unity engine). A bundle's bytes here are a plain JSON
 // description of its one asset: a prefab file (see PrefabReader.cs) gives that GameObject, and
 // {"type":"Texture2D"|"Material"|"AnimationClip"|"RuntimeAnimatorController"|...,"name":...,
-// "shader":...} gives a blank placeholder of that type. Other bytes are no bundle (null).
+// "shader":...} an asset of that type, blank but for the other members the description sets, as a
+// prefab's component fields are set (a clip's length and curves, a controller's states). Other
+// bytes are no bundle (null).
 using System;
 using System.Text;
 using System.Text.Json;
@@ -48,6 +50,9 @@ namespace UnityEngine
 					Material mat = asset as Material;
 					if (mat != null)
 						mat.shader = Shader.Find(root.TryGetProperty("shader", out v) ? v.GetString() : "Standard");
+					foreach (JsonProperty p in root.EnumerateObject())
+						if (p.Name != "type" && p.Name != "name" && p.Name != "shader")
+							PrefabReader.SetMember(asset, p.Name, p.Value, null);
 					bundle.m_Main = asset;
 					return bundle;
 				}

@@ -193,25 +193,87 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>A clip's curves are not kept; its length is (0 for a placeholder).</summary>
+	/// <summary>
+	/// A clip: its length and the localPosition curves of the transform it animates, which an
+	/// Animation writes there (none, and length 0, for a placeholder). In the plain asset form
+	/// (AssetBundle.cs) "localPosition" lists its keys as [time, x, y, z], joined by straight lines.
+	/// </summary>
 	public sealed class AnimationClip : Object
 	{
-		internal float m_Length;
+		float m_Length;
+		AnimationCurve[] m_Position;
 
 		public float length
 		{
 			get { return m_Length; }
+			internal set { m_Length = value; }
+		}
+
+		float[][] localPosition
+		{
+			set
+			{
+				m_Position = new AnimationCurve[3];
+				for (int axis = 0; axis < 3; axis++)
+				{
+					Keyframe[] keys = new Keyframe[value.Length];
+					for (int i = 0; i < keys.Length; i++)
+					{
+						float inSlope = i > 0 ? Slope(value[i - 1], value[i], axis) : 0f;
+						float outSlope = i + 1 < keys.Length ? Slope(value[i], value[i + 1], axis) : 0f;
+						keys[i] = new Keyframe(value[i][0], value[i][axis + 1], inSlope, outSlope);
+					}
+					m_Position[axis] = new AnimationCurve(keys);
+				}
+			}
+		}
+
+		static float Slope(float[] a, float[] b, int axis)
+		{
+			return b[0] > a[0] ? (b[axis + 1] - a[axis + 1]) / (b[0] - a[0]) : 0f;
+		}
+
+		/// <summary>Writes the curves at the time into the animated transform.</summary>
+		internal void Sample(Transform target, float time)
+		{
+			if (m_Position != null)
+				target.localPosition = new Vector3(m_Position[0].Evaluate(time), m_Position[1].Evaluate(time), m_Position[2].Evaluate(time));
 		}
 	}
 
-	/// <summary>The states and transitions are not kept; the clips it uses are (none for a placeholder).</summary>
+	/// <summary>
+	/// A controller: its states as the Animator plays them ("Layer.State"), each with its clip's
+	/// name and length; the transitions are not kept (no states for a placeholder).
+	/// </summary>
 	public class RuntimeAnimatorController : Object
 	{
-		internal AnimationClip[] m_AnimationClips = new AnimationClip[0];
-
-		public AnimationClip[] animationClips
+		[System.Serializable]
+		internal class State
 		{
-			get { return m_AnimationClips; }
+			public string name;
+			public string clip;
+			public float length;
+			internal AnimationClip m_Clip;
+		}
+
+		State[] states = new State[0];
+
+		/// <summary>The state played under that name, with its clip; null when the controller has none.</summary>
+		internal State Find(string name)
+		{
+			foreach (State s in states)
+			{
+				if (s.name != name || string.IsNullOrEmpty(s.clip))
+					continue;
+				if (s.m_Clip == null)
+				{
+					s.m_Clip = new AnimationClip();
+					s.m_Clip.name = s.clip;
+					s.m_Clip.length = s.length;
+				}
+				return s;
+			}
+			return null;
 		}
 	}
 

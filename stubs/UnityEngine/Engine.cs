@@ -127,6 +127,9 @@ namespace UnityEngine
 					foreach (MonoBehaviour b in Behaviours(true))
 						if (b.m_Started)
 							Messages.Call(b, "FixedUpdate", null, false);
+					Animation.SampleAll(true);
+					Animator.AdvanceAll(true);
+					Rigidbody.Simulate(Time.fixedDeltaTime);
 					RunCoroutines(Coroutine.Phase.Fixed);
 				}
 				finally
@@ -140,6 +143,8 @@ namespace UnityEngine
 					Messages.Call(b, "Update", null, false);
 			RunInvokes();
 			RunCoroutines(Coroutine.Phase.Update);
+			Animation.SampleAll(false);
+			Animator.AdvanceAll(false);
 			foreach (MonoBehaviour b in Behaviours(true))
 				if (b.m_Started)
 					Messages.Call(b, "LateUpdate", null, false);

@@ -1,8 +1,10 @@
 // Stand-in for Unity's colliders and physics types (Unity engine): box, sphere and capsule
 // colliders with world bounds and Collider.Raycast from their transform (position, rotation and
-// scale as Unity applies them); Rigidbody and Collision plain, nothing simulated; and Space,
-// the frame a position is taken in.
+// scale as Unity applies them); a Rigidbody with a sphere collider moved at the physics step and
+// met by the scene's box colliders (no more physics than a ball's flight needs); Collision; and
+// Space, the frame a position is taken in.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -111,6 +113,41 @@ namespace UnityEngine
 			return new Bounds(m.MultiplyPoint3x4(m_Center), e * 2f);
 		}
 
+		/// <summary>
+		/// Whether a sphere touches or overlaps the box, with the world normal out of the box at the
+		/// contact and how deep the sphere is in.
+		/// </summary>
+		internal bool Touch(Vector3 centre, float radius, out Vector3 normal, out float depth)
+		{
+			normal = Vector3.zero;
+			depth = 0f;
+			Matrix4x4 toWorld = transform.localToWorldMatrix;
+			Vector3 c = transform.worldToLocalMatrix.MultiplyPoint3x4(centre) - m_Center;
+			Vector3 h = new Vector3(Math.Abs(m_Size.x), Math.Abs(m_Size.y), Math.Abs(m_Size.z)) * 0.5f;
+			Vector3 q = new Vector3(Mathf.Clamp(c.x, -h.x, h.x), Mathf.Clamp(c.y, -h.y, h.y), Mathf.Clamp(c.z, -h.z, h.z));
+			if (q != c)
+			{
+				Vector3 away = centre - toWorld.MultiplyPoint3x4(q + m_Center);
+				float distance = away.magnitude;
+				if (distance > radius)
+					return false;
+				normal = away / distance;
+				depth = radius - distance;
+				return true;
+			}
+			// The centre is inside: out through the nearest face.
+			Vector3 s = transform.lossyScale;
+			float[] ca = { c.x, c.y, c.z }, ha = { h.x, h.y, h.z }, sa = { Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z) };
+			int axis = 0;
+			for (int i = 1; i < 3; i++)
+				if ((ha[i] - Math.Abs(ca[i])) * sa[i] < (ha[axis] - Math.Abs(ca[axis])) * sa[axis])
+					axis = i;
+			Vector3 local = axis == 0 ? Vector3.right : axis == 1 ? Vector3.up : Vector3.forward;
+			normal = toWorld.MultiplyVector(ca[axis] < 0f ? -local : local).normalized;
+			depth = (ha[axis] - Math.Abs(ca[axis])) * sa[axis] + radius;
+			return true;
+		}
+
 		internal override bool Intersect(Ray ray, out float distance, out Vector3 normal)
 		{
 			distance = 0f;
@@ -176,7 +213,7 @@ namespace UnityEngine
 			set { m_Radius = value; }
 		}
 
-		void World(out Vector3 c, out float r)
+		internal void World(out Vector3 c, out float r)
 		{
 			Transform t = transform;
 			Vector3 s = t.lossyScale;
@@ -326,12 +363,85 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Holds its velocities; nothing moves it.</summary>
+	/// <summary>
+	/// One that is not kinematic moves at each physics step by its velocity under gravity. Where
+	/// its sphere collider meets a box collider of the scene, both objects get OnCollisionEnter
+	/// (OnCollisionExit when they part); the sphere is put back on the surface, the velocity into
+	/// it comes back as a bounce (none once slow: the body rests on it), and the velocity along it
+	/// slows by friction in proportion to the push.
+	/// </summary>
 	public class Rigidbody : Component
 	{
+		static readonly Vector3 s_Gravity = new Vector3(0f, -9.81f, 0f);
+		const float k_Bounce = 0.4f;
+		const float k_RestSpeed = 1f;
+		const float k_Friction = 0.5f;
+
 		Vector3 m_Velocity = Vector3.zero;
 		Vector3 m_AngularVelocity = Vector3.zero;
 		bool m_IsKinematic;
+		List<Collider> m_Touching = new List<Collider>();
+		static int s_Step;
+		int m_Step;
+
+		/// <summary>
+		/// The engine's physics step for the scene's active bodies. A body that missed a step (it was
+		/// inactive) has lost its contacts, without a message.
+		/// </summary>
+		internal static void Simulate(float dt)
+		{
+			s_Step++;
+			foreach (Rigidbody body in new List<Object>(Engine.FindObjects(typeof(Rigidbody))))
+			{
+				if (body.m_Step != s_Step - 1)
+					body.m_Touching = new List<Collider>();
+				body.m_Step = s_Step;
+				if (body.m_IsKinematic)
+					continue;
+				body.m_Velocity += s_Gravity * dt;
+				body.transform.position += body.m_Velocity * dt;
+				SphereCollider sphere = body.GetComponent<SphereCollider>();
+				if (sphere != null && sphere.enabled)
+					body.Collide(sphere);
+			}
+		}
+
+		void Collide(SphereCollider sphere)
+		{
+			List<Collider> touching = new List<Collider>();
+			foreach (BoxCollider box in new List<Object>(Engine.FindObjects(typeof(BoxCollider))))
+			{
+				Vector3 centre, normal;
+				float radius, depth;
+				sphere.World(out centre, out radius);
+				if (!box.enabled || box.gameObject == gameObject || !box.Touch(centre, radius, out normal, out depth))
+					continue;
+				touching.Add(box);
+				transform.position += normal * depth;
+				float into = Vector3.Dot(m_Velocity, normal);
+				if (into >= 0f)
+					continue;
+				float bounce = -into * k_Bounce < k_RestSpeed ? 0f : -into * k_Bounce;
+				Vector3 along = m_Velocity - normal * into;
+				float slow = k_Friction * (bounce - into);
+				along = along.magnitude > slow ? along - along.normalized * slow : Vector3.zero;
+				m_Velocity = along + normal * bounce;
+			}
+			foreach (Collider c in touching)
+				if (!m_Touching.Contains(c))
+					Contact(c, "OnCollisionEnter");
+			foreach (Collider c in m_Touching)
+				if (!touching.Contains(c))
+					Contact(c, "OnCollisionExit");
+			m_Touching = touching;
+		}
+
+		void Contact(Collider other, string message)
+		{
+			gameObject.SendMessage(message, new Collision(), SendMessageOptions.DontRequireReceiver);
+			if (other)
+				other.gameObject.SendMessage(message, new Collision(), SendMessageOptions.DontRequireReceiver);
+		}
 
 		public Vector3 velocity
 		{
@@ -352,7 +462,7 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>What a collision message carries; nothing collides here, a host may send one.</summary>
+	/// <summary>What a collision message carries (nothing that the code reads).</summary>
 	public class Collision
 	{
 	}
