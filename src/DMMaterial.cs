@@ -47,7 +47,7 @@ public class DMMaterial : DMObject
 
 	public DMTexture mainTexture
 	{
-		get { return textures.ContainsKey("_MainTex") ? textures["_MainTex"] : (material == null ? null : new DMTexture(material.mainTexture)); }
+		get { return textures.ContainsKey("_MainTex") ? textures["_MainTex"] : (material == null || material.mainTexture == null ? null : new DMTexture(material.mainTexture)); }
 		set { SetTexture("_MainTex", value); }
 	}
 
