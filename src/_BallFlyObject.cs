@@ -60,6 +60,7 @@ public class _BallFlyObject : MonoBehaviour {
 					IsHitFirst = true;
 					_Ball.curBall.SendMessage("SetState",_Ball.eState.hitLandFirst );
 				}
+				IsFlyEnd = true;
 				_Ball.curBall.SendMessage("SetState",_Ball.eState.flyEnd );
 			}
 			pathIndex--;

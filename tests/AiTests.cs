@@ -106,25 +106,40 @@ public class AiTests
 		Assert.Equal(DMData.Json2Vector3(pitch["position"].AsArray), StrikeZone.instance.targetObj.position);
 	}
 
+	/// <summary>Strikes pitched with 30 seeds: the AI's swing reaches the zone, and it hits some and whiffs others.</summary>
 	[Fact]
 	public void TheAiBatsAtTheUsersPitchAndAnswersWithItsSwing()
 	{
-		PPProbe probe = AiMatch(false);
-		Player.instance.StartGame();
-		Player.instance.ReadySend();
-		Engine.Step(2);
-		Assert.Equal("ppReadyPlayer", probe.Methods());
-		UserPitches();
-		for (int i = 0; i < 120 && probe.got.Count < 2; i++)
-			Engine.Step(1);
-		JSONNode swing = probe.got[1];
-		Assert.Equal("ppBatting", swing["method"].Value);
-		Assert.Contains((Hitter.eState)swing["state"].AsInt, new[] { Hitter.eState.Whiff, Hitter.eState.Hit });
-		Assert.Equal(2, swing["battingAlpha"].Count);
-		Assert.Equal((Hitter.eState)swing["state"].AsInt, Hitter.instance.GetState());
-		Player.instance.SendJudgment("single");
-		Engine.Run(1f);
-		Assert.Equal(2, probe.got.Count);
+		List<Hitter.eState> states = new List<Hitter.eState>();
+		for (int seed = 1; seed <= 30; seed++)
+		{
+			PPProbe probe = AiMatch(false);
+			Random.InitState(seed);
+			Player.instance.StartGame();
+			Player.instance.ReadySend();
+			Engine.Step(2);
+			Assert.Equal("ppReadyPlayer", probe.Methods());
+			UserPitches();
+			Assert.True(StrikeZone.instance.IsTargetStrike());
+			for (int i = 0; i < 120 && probe.got.Count < 2; i++)
+				Engine.Step(1);
+			JSONNode swing = probe.got[1];
+			Assert.Equal("ppBatting", swing["method"].Value);
+			Hitter.eState state = (Hitter.eState)swing["state"].AsInt;
+			states.Add(state);
+			Assert.Equal(2, swing["battingAlpha"].Count);
+			Assert.Equal(state, Hitter.instance.GetState());
+			if (state == Hitter.eState.Hit) // on the bat's face, within the zone's depth
+			{
+				Assert.True(swing["hitNormal"][2].AsFloat > 0f);
+				Assert.InRange(swing["ratioY"].AsFloat, -1f, 1f);
+			}
+			Player.instance.SendJudgment("single");
+			Engine.Run(1f);
+			Assert.Equal(2, probe.got.Count);
+		}
+		Assert.Contains(Hitter.eState.Hit, states);
+		Assert.Contains(Hitter.eState.Whiff, states);
 	}
 
 	[Theory]

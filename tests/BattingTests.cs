@@ -108,7 +108,8 @@ public class BattingTests
 		List<_Ball.eState> states = new List<_Ball.eState>();
 		ball.callbackState += (b, s) => states.Add(s);
 		_Ball.eState[] fly = { _Ball.eState.flyFalldownFirst, _Ball.eState.hitLandFirst, _Ball.eState.flyEnd };
-		WaitThrowFixed[] waits = fly.Select(s => Run<WaitThrowFixed>(a => { a.state = new[] { (int)s }; a.finishEvent = new FsmEvent("done"); })).ToArray();
+		System.Func<_Ball.eState, WaitThrowFixed> wait = s => Run<WaitThrowFixed>(a => { a.state = new[] { (int)s }; a.finishEvent = new FsmEvent("done"); });
+		WaitThrowFixed[] waits = fly.Select(wait).ToArray();
 		ball.SetHitBallPosition(new Vector3(0f, 0.9f, 0.1f));
 		ball.MakeFly(new Vector3(0f, 0.9f, 0.1f), Vector3.forward, new Vector2(-25f, yaw), power);
 		ball.Fly();
@@ -121,6 +122,7 @@ public class BattingTests
 		Assert.True(World.StepUntil(() => states.Contains(_Ball.eState.flyEnd)));
 		Assert.Equal(fly, states.Where(s => fly.Contains(s)));
 		Assert.All(waits, w => Assert.Equal("done", w.Fsm.LastEvent));
+		Assert.Equal("done", wait(_Ball.eState.flyEnd).Fsm.LastEvent); // entered after the stop
 		Assert.True(ball.ballFly.pathFallDown < ball.ballFly.pathHitFirst);
 		Vector3 landed = ball.ballFly.pathWay[ball.ballFly.pathHitFirst].coor;
 		Assert.InRange(landed.y, 0f, 0.1f);

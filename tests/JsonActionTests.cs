@@ -318,11 +318,13 @@ public class JsonActionTests : TablesWorld
 	}
 
 	[Fact]
-	public void TimeCountShowsTheWholeDaysElapsed()
+	public void TimeCountShowsTheWholeDaysElapsedAndEachLargestUnitFirst()
 	{
-		Put("/JS/t", """{"timeCount":"90061","long":{"timeCount":"3456000"}}""");
+		Put("/JS/t", """{"timeCount":"90061","long":{"timeCount":"3456000"},"m":{"timeCount":"125"},"s":{"timeCount":"45"}}""");
 		Run<JsTimeCount2TimeStr>(a => { a.jsNode = "/JS/t"; a.recursive = true; });
 		Assert.Equal("1day 1hours 1min 1second", S("/JS/t/timeStr"));
 		Assert.Equal("40day 0hours 0min 0second", S("/JS/t/long/timeStr"));
+		Assert.Equal("02:05", S("/JS/t/m/timeStr"));
+		Assert.Equal("45", S("/JS/t/s/timeStr"));
 	}
 }

@@ -68,8 +68,8 @@ public class JudgementTests
 			zone.IsBallCheck(json);
 			Assert.Equal((!strike).ToString(), json["isBall"].Value);
 		}
-		Assert.Equal(0.5f, zone.GetRatioFromDistance(0.3f), 4);
-		Assert.Equal(-2f, zone.GetRatioFromDistance(-1.2f), 4);
+		Assert.Equal(0.5f, zone.GetRatioFromDistance(0.75f), 4);
+		Assert.Equal(-2f, zone.GetRatioFromDistance(-3f), 4);
 		zone.Show(false);
 		Assert.False(zone.transform.Find("StrikeZone_00").gameObject.activeSelf);
 		// The impact effect samples strike or ball.

@@ -888,9 +888,7 @@ namespace HutongGames.PlayMaker.Actions {
                 } else if (dt.Minute > 0) {
                     json[store] = string.Format(format2, dt.Minute, dt.Second);
                 } else {
-                    // The short format gets minutes as {0} and seconds as {1}. With the default
-                    // "{0:00}", this shows the minutes, which are always 0 on this branch.
-                    json[store] = string.Format(format3, dt.Minute, dt.Second);
+                    json[store] = string.Format(format3, dt.Second);
                 }
             }
             // Without the recursive flag, only the top-level object is converted.
