@@ -157,9 +157,10 @@ public class DMAssetManager :MonoBehaviour
 			return null;
 		}
 
-		// A path with no '.' gives LastIndexOf -1, which makes Substring throw.
+		// A path with no '.' has no extension, so the whole path is the base.
 		fullPath = fullPath.ToLower();
 		int extsIdx = fullPath.LastIndexOf('.');
+		if(extsIdx == -1)extsIdx = fullPath.Length;
 		string fullPathBase = fullPath.Substring(0,extsIdx);
 		string ext = fullPath.Substring(extsIdx);
 
@@ -254,7 +255,8 @@ public class DMAssetManager :MonoBehaviour
 				{
 					byte[] bytes = isPatch ? DMFileSecret.ReadAllBytes(assetPath + guid,guid) : ReadResoucesAllBytes(guid);
 
-					AssetBundle bundle = AssetBundle.LoadFromMemory(bytes);
+					// A bundle still waiting for Update to unload it is taken again, not loaded twice.
+					AssetBundle bundle = assetBundleDic.ContainsKey(guid) ? assetBundleDic[guid] : AssetBundle.LoadFromMemory(bytes);
 					if(bundle == null)
 					{
 						Debug.Log("LoadAsset Error:" + guid);
@@ -269,6 +271,7 @@ public class DMAssetManager :MonoBehaviour
 						if(assetObj == null)
 						{
 							Debug.Log("LoadAsset Error:" + guid);
+							bundle.Unload(true);
 							return null;
 						}
 					}
@@ -277,6 +280,7 @@ public class DMAssetManager :MonoBehaviour
 						if(bundle.mainAsset == null)
 						{
 							Debug.Log("LoadAsset Error:" + guid);
+							bundle.Unload(true);
 							return null;
 						}
 						
@@ -557,9 +561,9 @@ public class DMAssetManager :MonoBehaviour
 		// Outside the try so bundle unloading still runs when releasing or streaming throws.
 		if(assetBundleDel.Count > 0)
 		{
-			// RemoveAssetBundle clears the queue and unloads, so the loop below usually finds
-			// nothing left.
-			RemoveAssetBundle(assetBundleDel.ToArray());
+			// RemoveAssetBundle unloads the queued bundles that no reference took again; the loop
+			// below drops the rest from the queue.
+			RemoveAssetBundle(assetBundleDel.FindAll(guid => !assetRefs.ContainsKey(guid)).ToArray());
 
 			foreach(string guid in assetBundleDel.ToArray())
 			{

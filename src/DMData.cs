@@ -364,9 +364,7 @@ public class DMData
         {
             return new Color(0, 0, 0, 1f);
         }
-        // Only the first three items are used here, so alpha comes from the Color constructor, not
-        // the fourth item.
-        return new Color(json[0].AsFloat, json[1].AsFloat, json[2].AsFloat);
+        return new Color(json[0].AsFloat, json[1].AsFloat, json[2].AsFloat, json[3].AsFloat);
     }
 
     public static Color Json2Color(JSONArray json)

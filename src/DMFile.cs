@@ -76,8 +76,8 @@ public class DMFile
         catch (Exception)
         {
         }
-        // Any failure during decoding hands back the input bytes as they are.
-        return buf;
+        // Marked data that fails to decode gives null, not the undecoded bytes.
+        return null;
     }
 
     public static byte[] Uncompress(byte[] buf, int offset, int count, ref int newOffset, ref int newCount)

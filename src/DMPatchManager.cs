@@ -245,7 +245,7 @@ public class DMPatchManager : MonoBehaviour
 							continue;
 						}
 						PatchError("NetError:" + _www.error);
-						break;
+						yield break;
 					}
 
 					string assetListStr = DMFile.ReadUncompressAllText(_www.bytes);
@@ -260,6 +260,7 @@ public class DMPatchManager : MonoBehaviour
 		            else
 		            {
 						PatchError("WriteError");
+						yield break;
 		            }
 				}
 				break;

@@ -31,6 +31,8 @@ public class WWWTextureLoader:MonoBehaviour {
 		{
 			OnLoad(null);		
 		}
+		www.Dispose();
+		Destroy(gameObject);
 	}
 
 	

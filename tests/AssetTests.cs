@@ -74,6 +74,14 @@ public class AssetTests
 		Engine.Step();
 		Assert.Null(assets.GetAssetObject<Texture>("tex1"));
 		Assert.True(a.texture == null);
+
+		DMTexture c = assets.LoadAssetFromGUID<DMTexture>("tex1");
+		c.ReleaseObject();
+		DMTexture d = assets.LoadAssetFromGUID<DMTexture>("tex1");
+		Assert.Same(c.texture, d.texture);
+		Engine.Step();
+		Assert.Same(d.texture, assets.GetAssetObject<Texture>("tex1"));
+		Assert.True(d.texture != null);
 	}
 
 	[Fact]

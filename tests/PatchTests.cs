@@ -115,6 +115,7 @@ public class PatchTests
 		int size, groups;
 		string error = Check(Manager("http://127.0.0.1:" + StaticServer.FreePort() + "/"), out size, out groups);
 		Assert.StartsWith("NetError:", error);
+		Assert.Equal(-1, size);
 	}
 
 	[Theory]

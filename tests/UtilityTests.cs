@@ -21,6 +21,7 @@ public class UtilityTests
 		Assert.Equal(q, DMData.Vector4ToQuatenion(DMData.QuatenionToVector4(q)));
 		Color c = new Color(0.1f, 0.2f, 0.3f, 0.4f);
 		Assert.Equal(0.4f, DMData.Json2Color(DMData.Color2Json(c)).a);
+		Assert.Equal(c, DMData.Json2Color((JSONNode)DMData.Color2Json(c)));
 		Rect r = DMData.Json2Rect(DMData.Rect2Json(new Rect(1f, 2f, 30f, 40f)));
 		Assert.Equal(40f, r.height);
 	}

@@ -77,7 +77,8 @@ namespace DMSocketUDP
 			try{
 				int count = this.sendList.Count;
 				for( int i = -1 ; ++i < count ; ){
-					this.Reliable_SendPacket(this.sendList[i].json , this.sendList[i].ipe);
+					this.Reliable_SendPacket(this.sendList[0].json , this.sendList[0].ipe);
+					this.sendList.RemoveAt(0);
 				}
 				this.sendList.Clear();
 			}catch(System.Exception e){
