@@ -157,7 +157,7 @@ public class Batting : MonoBehaviour {
                     // The bat capsule is temporarily inflated by the ball radius so a ray test
                     // acts as a sphere-capsule test; sizes are restored on both paths.
                     batColl.radius += ballColl.radius;
-                    batColl.height += ballColl.radius;
+                    batColl.height += ballColl.radius * 2.0f;
 
                     Vector3 targetOffset = StrikeZone.instance.targetObj.transform.position;
                     // Depth within the strike zone normalised to -1..1 relative to its center.

@@ -60,9 +60,9 @@ public class Catcher : MonoBehaviour {
 			JSONNode colorNode = json [key + "Color"];
 			// Colour channels are stored as strings in the table; alpha is always 1.
 			Color color = new Color (
-				              float.Parse ((string)colorNode [0]),
-				              float.Parse ((string)colorNode [1]),
-				              float.Parse ((string)colorNode [2]),
+				              float.Parse ((string)colorNode [0], System.Globalization.CultureInfo.InvariantCulture),
+				              float.Parse ((string)colorNode [1], System.Globalization.CultureInfo.InvariantCulture),
+				              float.Parse ((string)colorNode [2], System.Globalization.CultureInfo.InvariantCulture),
 				              1f);
 			render.SetColorFromShaderString (i.ToString (), color);
 		}

@@ -143,9 +143,9 @@ public class Character : MonoBehaviour {
 			
 			JSONNode colorNode = CostumeCheckColor( key, json [key]);
 			Color color = new Color (
-				float.Parse ((string)colorNode [0]), 
-				float.Parse ((string)colorNode [1]),
-				float.Parse ((string)colorNode [2]), 1f);
+				float.Parse ((string)colorNode [0], System.Globalization.CultureInfo.InvariantCulture), 
+				float.Parse ((string)colorNode [1], System.Globalization.CultureInfo.InvariantCulture),
+				float.Parse ((string)colorNode [2], System.Globalization.CultureInfo.InvariantCulture), 1f);
 			render.SetColorFromShaderString (i.ToString (), color);
 		}
 		
@@ -183,11 +183,13 @@ public class Character : MonoBehaviour {
 				replaceTex.Add(FB2Resources.assetMng.GetAssetGUID( string.Format("{0}/common/tattoo/{1}.png", strChaFolderPath, tattoos[i+1].Value)));
 			}
 			
-			CombineFbx (transform, render, dmCombine, paths.ToArray());         
-			
-			// replaceTexture is shared, so it is filled only for this one combine and emptied
-			// right after it.
-			replaceTex.Clear();
+			try {
+				CombineFbx (transform, render, dmCombine, paths.ToArray());         
+			} finally {
+				// replaceTexture is shared, so it is filled only for this one combine and emptied
+				// right after it, even when the combine fails.
+				replaceTex.Clear();
+			}
 		}
 		else
 			CombineFbx (transform, render, dmCombine, paths.ToArray ());         
@@ -390,8 +392,10 @@ public class Character : MonoBehaviour {
 		foreach (string path in paths) {
 			DMMeshSkin meshSkin = FB2Resources.assetMng.LoadAsset<DMMeshSkin> (path);
 			
-			if(meshSkin == null)
+			if(meshSkin == null) {
 				Debug.LogError("Load Part Error:"+path);
+				continue;
+			}
 			
 			DMMeshSkin.MeshSkinList meshList = meshSkin.mainObj as DMMeshSkin.MeshSkinList;
 			

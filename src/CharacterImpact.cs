@@ -94,9 +94,11 @@ public class CharacterImpact : MonoBehaviour
 			if(info.normalizedTime > 0f)
 			{
 		      normalStep = info.normalizedTime + 0.001f;
+		      IsStart = false;
 			}
 		}
-      	// Example: normalStep 0.501 and normalizedTime 0.5 sum past 1, so the swing is stopped.
+      	// Example: normalStep 0.021 (one step's progress) and normalizedTime 0.98 sum past 1, so the
+      	// swing is stopped on its last step.
       	if(info.normalizedTime + normalStep < 1f)return;
 
 		anim.SetTrigger("Stop");

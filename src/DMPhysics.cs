@@ -190,7 +190,7 @@ public class DMPhysics : MonoBehaviour
 				angle.x = -angle.x;
 			}
 		} else {
-			angle.x = normal.y < 0 ? -Mathf.PI / 2 : Mathf.PI / 2;
+			angle.x = normal.y < 0 ? Mathf.PI / 2 : -Mathf.PI / 2;
 		}
 		return angle;
 	}
@@ -220,7 +220,7 @@ public class DMPhysics : MonoBehaviour
 			float ncs = -sin;
 			float cpcs = cos;
 			desc.x = src.m02 * cos + src.m22 * ncs;
-			desc.z = src.m02 * ncs + src.m22 * cpcs;
+			desc.z = src.m02 * sin + src.m22 * cpcs;
 		}
 		return desc;
 	}

@@ -11,6 +11,13 @@ public class DMSmoothAnimation : MonoBehaviour
 		SetState();
 	}
 
+	void OnDisable()
+	{
+		// Gives the clip back to Unity's own playback at its original speed.
+		if (state != null)
+			state.speed = speed;
+	}
+
 	bool SetState()
 	{
 		if (state != null)

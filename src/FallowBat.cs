@@ -107,8 +107,9 @@ public class FallowBat : MonoBehaviour
 		isInit = true;
 
 		float battingImpactTime = Batting.instance.GetBattingImpactTime(PlayerData.hitter.GetStat(PlayerData.eStat.impact, "speed"));
-		// Z where the bat should meet the ball: start Z minus distance covered during the swing
-		// time. E.g. start 18, 20 per second, 0.3 s gives 12.
+		// Distance the ball travels until the swing must start: from the start Z to the plate
+		// (z 0) less the distance covered during the swing time. E.g. start 18, 20 per second,
+		// 0.3 s gives 12.
 		ballImpactDistance = _BallThrow.curBall.startCoor - (_BallThrow.curBall.secondToMove * battingImpactTime);
 		return true;
 	}

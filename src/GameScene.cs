@@ -42,8 +42,8 @@ public class GameScene : MonoBehaviour {
 
         // Markers are hidden once their geometry is captured.
         foulSphere.gameObject.SetActive(false);
-        foulLeft.gameObject.SetActive(false);
-        foulRight.gameObject.SetActive(false);
+        if (foulLeft) foulLeft.gameObject.SetActive(false);
+        if (foulRight) foulRight.gameObject.SetActive(false);
 	}
 
     /// <summary>

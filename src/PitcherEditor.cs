@@ -48,7 +48,8 @@ public class PitcherEditor : MonoBehaviour
 
 	void MakeBall()
 	{
-		// Disabled until the ball ends (throwEnd or flyEnd), blocking a second throw from input.
+		// Disabled until the ball ends (throwEnd or flyEnd), blocking a second throw from input;
+		// it comes back on then unless the hitting view is shown.
 		enabled = false;
 
 		_BallData.instance.DestroyAllBalls();
@@ -92,7 +93,7 @@ public class PitcherEditor : MonoBehaviour
 		{
 			case _Ball.eState.throwEnd:
 			{
-				enabled = true;
+				enabled = !GetComponent<HitterEditor>().enabled;
 				// The thrown ball is destroyed here; DestroyAllBalls also runs before the next
 				// throw.
 				UnityEngine.Object.DestroyObject(ball.gameObject);
@@ -118,7 +119,7 @@ public class PitcherEditor : MonoBehaviour
 			break;
 			case _Ball.eState.flyEnd:
 			{
-				enabled = true;
+				enabled = !GetComponent<HitterEditor>().enabled;
 			}
 			break;
 		}

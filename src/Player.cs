@@ -322,10 +322,11 @@ public class Player : MonoBehaviour {
 
 		send["force"]          = json["force"];
 		send["skillName"]      = Pitcher.instance.GetSkillName();
-		send["skillWeight"]    = weight.ToString();
+		send["skillWeight"]    = weight.ToString(System.Globalization.CultureInfo.InvariantCulture);
 		send["position"]	   = DMData.Vector3toJson(ballSpot);
 		send["judgment"]	   = json["judgment"].Value;
 		send["time"]		   = table["time"].Value;
+		send["impactDiameter"] = json["impactDiameter"].Value;
 		p2p.Send(send);
 		// The local throw starts half a second after the data is sent.
 		Invoke("Pitching", 0.5f);

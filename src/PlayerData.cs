@@ -215,7 +215,7 @@ public class PlayerData
         string str = (string)cha["skills"][skill];
         // A non-integer table value is a multiplier of the pitch skill stat, so "0.5" with 80
         // gives 40.
-        if (!int.TryParse(str, out vSkill)) vSkill = (int)(float.Parse(str) * GetStat(eStat.pitch, "skill"));
+        if (!int.TryParse(str, out vSkill)) vSkill = (int)(float.Parse(str, System.Globalization.CultureInfo.InvariantCulture) * GetStat(eStat.pitch, "skill"));
         if (chaData.ContainsKey("skills") && chaData["skills"].AsObject.ContainsKey(skill)) {
             vSkill += chaData["skills"][skill].AsInt;
         }

@@ -69,8 +69,8 @@ public class SoundList : MonoBehaviour
         if (!loopSoundDic.ContainsKey(name) && !soundDic.ContainsKey(name))
             return;
 
-        // An immediate stop affects only loop sounds; one-shot clips play out.
-        if (delay > 0)
+        // Only loop sounds are stopped, at once or after the delay; one-shot clips play out.
+        if (delay > 0 && loopSoundDic.ContainsKey(name))
             StartCoroutine(StopDelay(name, delay));
         else if (loopSoundDic.ContainsKey(name))
         {

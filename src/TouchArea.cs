@@ -180,7 +180,7 @@ public class TouchArea:MonoBehaviour
 	{
 		Vector3 		radiusPos = (Vector3)DMPhysics.LimitRect(mousePos - areaCenter, limitSize);
 		jogAlpha 	= DMPhysics.LimitRect(mousePos - areaCenter, areaSize);
-		jogAlpha.x /= areaSize.y;
+		jogAlpha.x /= areaSize.x;
 		jogAlpha.y /= areaSize.y;
 
 		// The offset is limited by limitSize but scaled by areaSize, so a trimmed limit keeps

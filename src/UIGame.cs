@@ -76,7 +76,7 @@ public class UIGame : MonoBehaviour
 	{
 		// While the start tween is still playing, the timer is enabled only once it finishes; the
 		// handler is added one-shot so it cannot stack across calls.
-		if(startTweener.enabled && callback != null) {
+		if(startTweener.enabled) {
 			EventDelegate.Add(startTweener.onFinished,delegate(){
 				EnableTimer(callback);
 			}, true);

@@ -188,9 +188,12 @@ public class BattingTests
 		slow.WaitImpact(() => called++, false, 0.5f, true);
 		Engine.Step(2);
 		Play(Hitter.instance, "Hitter.Batting", 0f);
-		Engine.Step(2);
+		Engine.Step(4);
 		Assert.Equal(0, called);
 		Play(Hitter.instance, "Hitter.Batting", 0.6f);
+		Engine.Step(2);
+		Assert.Equal(0, called); // past half the swing, it plays on
+		Play(Hitter.instance, "Hitter.Batting", 0.99f);
 		Engine.Step(2);
 		Assert.Equal(1, called);
 		Assert.False(slow.enabled);
@@ -202,8 +205,8 @@ public class BattingTests
 		// Stopping the Animator too takes one more physics step.
 		slow.WaitImpact(() => called++, true, 1f, false);
 		Play(Hitter.instance, "Hitter.Batting", 0f);
-		Engine.Step(2);
-		Play(Hitter.instance, "Hitter.Batting", 0.7f);
+		Engine.Step(4);
+		Play(Hitter.instance, "Hitter.Batting", 0.99f);
 		Engine.Step(4);
 		Assert.Equal(2, called);
 		Assert.False(Hitter.instance.character.GetComponent<Animator>().enabled);
@@ -222,6 +225,7 @@ public class BattingTests
 		area.UpdateAreaAlpha(new Vector3(5000, 360, 0));
 		Assert.Equal(1f, area.areaAlpha.x, 4);
 		Assert.Equal(0f, area.areaAlpha.y, 4);
+		Assert.Equal(1f, area.jogAlpha.x, 4);
 		area.UpdateBattingIcon();
 		Assert.Equal(centre.x + 0.25f, area.batTM.position.x, 4);
 		Vector3 pos;

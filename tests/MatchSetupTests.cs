@@ -200,6 +200,20 @@ public class MatchSetupTests
 		catcher.GetComponent<Catcher>().SetShopController();
 		Assert.Equal("shop0", catcher.GetComponent<Animator>().runtimeAnimatorController.name);
 
+		// A part that is not an asset is logged and left out; a comma-decimal locale reads the colours the same.
+		Tables.instance.chaJson["h00"]["parts"][1] = "hair99";
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try
+		{
+			Assert.Equal(new[] { "face00", "over00", "under00", "hand00", "shoes00" }, Parts(Character.LoadCharacterFromID("h00", "bat01", null, null)));
+			Assert.Equal(new Color(0.9f, 0.75f, 0.6f, 1f), DMRender.instance.sceneMaterialKeys["Toon/Skin"].color);
+			Catcher.LoadCatcherFromID("c01", null);
+			Assert.Equal(new Color(0.1f, 0.1f, 0.1f, 1f), DMRender.instance.sceneMaterialKeys["Toon/Hair"].color);
+		}
+		finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+		Assert.True(DMMaterial.IsStremingTexture);
+
 		// A character whose model is not an asset is logged and gives null.
 		Tables.instance.chaJson["h00"]["type"] = "9";
 		Assert.Null(Character.LoadCharacterFromID("h00", "bat01", null, null));

@@ -164,6 +164,7 @@ public class PitchingTests
 		Assert.Equal("ppPitching", sent["method"].Value);
 		Assert.Equal("curve", sent["skillName"].Value);
 		Assert.Equal(weight * 0.5f, sent["skillWeight"].AsFloat, 4);
+		Assert.Equal("0.3", sent["impactDiameter"].Value);
 		Vector3 spot = DMData.Json2Vector3(sent["position"].AsArray);
 		Assert.Equal(spot, StrikeZone.instance.targetObj.position);
 		Assert.InRange((spot - aim).magnitude, 0f, 0.1001f);
@@ -172,8 +173,12 @@ public class PitchingTests
 		Engine.Run(0.55f);
 		Assert.Equal("GAME / PITCHING", fsm.Fsm.LastEvent);
 
-		// A "miss" throws at the middle of the zone.
-		player.SendThrowBall(JSONNode.Parse("{\"judgment\":\"miss\",\"random\":\"0.1\",\"weight\":\"1\"}"));
+		// A "miss" throws at the middle of the zone; a comma-decimal locale sends the weight the same.
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try { player.SendThrowBall(JSONNode.Parse("{\"judgment\":\"miss\",\"random\":\"0.1\",\"weight\":\"1\"}")); }
+		finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
 		Assert.Equal(StrikeZone.instance.transform.position, StrikeZone.instance.targetObj.position);
+		Assert.Equal(weight * 0.5f, Sent.Last()["skillWeight"].AsFloat, 4);
 	}
 }

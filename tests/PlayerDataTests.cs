@@ -56,6 +56,10 @@ public class PlayerDataTests : TablesWorld
 		Assert.Equal(45, p.GetSkill("fastball"));
 		Assert.Equal((int)(0.5f * (20 + 80 * 350 / 999f)) + 2, p.GetSkill("curve"));
 		Assert.Equal((int)(0.3f * (20 + 80 * 350 / 999f)), p.GetSkill("slider"));
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE"); // comma decimals
+		try { Assert.Equal((int)(0.3f * (20 + 80 * 350 / 999f)), p.GetSkill("slider")); }
+		finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
 		user["characters"]["0"]["skills"]["fork"] = "10";
 		Assert.Equal(0, p.GetSkill("fork"));
 		user["characters"]["0"]["skills"]["fastball"] = "70";

@@ -64,6 +64,28 @@ public class UtilityTests
 		Assert.True(Vector3.forward == DMPhysics.MatrixPitchYawToFoward(m, 0f, 0f));
 		Assert.True(new Vector3(0f, -1f, 0f) == DMPhysics.MatrixPitchYawToFoward(m, Mathf.PI / 2f, 0f));
 		Assert.True(new Vector3(1f, 0f, 0f) == DMPhysics.MatrixPitchYawToFoward(m, 0f, Mathf.PI / 2f));
+		m = Matrix4x4.TRS(Vector3.zero, Quaternion.Euler(0f, 90f, 0f), Vector3.one); // facing +x
+		Assert.True(new Vector3(0f, 0f, -1f) == DMPhysics.MatrixPitchYawToFoward(m, 0f, Mathf.PI / 2f));
+		// Up gives a negative pitch, as a normal just short of up does.
+		Assert.Equal(-Mathf.PI / 2f, DMPhysics.normal2angle(Vector3.up).x);
+		Assert.True(DMPhysics.normal2angle(new Vector3(0f, 0.998f, 0.06f)).x < -1.4f);
+	}
+
+	[Fact]
+	public void SmoothAnimationRunsAgainWhenEnabledAgain()
+	{
+		World.Fresh();
+		Animation anim = new GameObject("smooth").AddComponent<Animation>();
+		anim.AddClip(new AnimationClip(), "loop");
+		anim["loop"].wrapMode = WrapMode.Loop;
+		anim.Play("loop");
+		DMSmoothAnimation smooth = anim.gameObject.AddComponent<DMSmoothAnimation>();
+		Engine.Step(2);
+		smooth.enabled = false;
+		smooth.enabled = true;
+		float time = anim["loop"].time;
+		Engine.Step(3);
+		Assert.True(anim["loop"].time > time);
 	}
 
 	[Fact]
