@@ -7,6 +7,7 @@ public class DMFacebook : MonoBehaviour
 	public string fsmName = "FSM";
 	public string eventInitComplete = string.Empty;
 	DMSimpleJSON.JSONClass temp;
+	DMSimpleJSON.JSONClass tempFeed;
 	DMSimpleJSON.JSONClass jsonStore;
 
 	bool isGameLogin = false;
@@ -107,8 +108,7 @@ public class DMFacebook : MonoBehaviour
 	//FB Login Result :
 	//(Need login) -> (Permission) -> (Complete)
 	void OnFBLoginComplete(ILoginResult result) {
-		// Queued actions are replayed only on success. The flag reset below is an else-if chain,
-		// so only the first pending flag is cleared when several are set.
+		// Queued actions are replayed only on success; every pending flag is cleared either way.
 		if (result.Error != null) {
 			Debug.Log("Error : " + result.Error);
 		} else if (FB.IsLoggedIn) {
@@ -117,7 +117,7 @@ public class DMFacebook : MonoBehaviour
 			}
 
 			if(isFeedMsg) {
-				FBFeedMsg(temp);
+				FBFeedMsg(tempFeed);
 			}
 
 			if(isGameLogin) {
@@ -133,11 +133,11 @@ public class DMFacebook : MonoBehaviour
 			isGameLogin = false;
 		}
 
-		else if(isFeedMsg) {
+		if(isFeedMsg) {
 			isFeedMsg = false;
 		}
 
-		else if(isAppRequest) {
+		if(isAppRequest) {
 			isAppRequest = false;
 		}
 	}
@@ -149,10 +149,9 @@ public class DMFacebook : MonoBehaviour
 	//Waring for using FacebookSDK 7.7.0
 	//On Response with OnFBLoginComplete Callback to FeedMessage
 	public void FBFeedMsg(DMSimpleJSON.JSONClass json) {
-		// When logged out, the JSON is parked in temp and sent again by the login callback. This
-		// shares temp with app requests, so the later request overwrites the earlier one.
+		// When logged out, the JSON is parked in tempFeed and sent again by the login callback.
 		if(FB.IsLoggedIn == false) {
-			temp = json;
+			tempFeed = json;
 			isFeedMsg = true;
 			FBLogin();
 			return;

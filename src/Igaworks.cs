@@ -21,8 +21,10 @@ using IgaworksUnityAOS;
 		}
 
 		IgawDisplayAdPlugin.init();
-		isStartSession = true;
-		IgaworksUnityPluginAOS.Common.startSession();
+		if(!isStartSession) {
+			isStartSession = true;
+			IgaworksUnityPluginAOS.Common.startSession();
+		}
 		IgaworksUnityPluginAOS.LiveOps.setTargetingData("country", Tables.rootJson["platform"]["initCountry"].Value);
 	}
 	void OnDestroy() {
@@ -48,7 +50,7 @@ using IgaworksUnityAOS;
 			EndSession();
 		} else {
 			// On resume a session is restarted even if Start has not yet reached its first
-			// startSession.
+			// startSession; Start then keeps this one.
 			isStartSession = true;
 			IgaworksUnityPluginAOS.Common.startSession();
 			IgaworksUnityPluginAOS.LiveOps.resume();

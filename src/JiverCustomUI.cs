@@ -44,11 +44,12 @@ public class JiverCustomUI : JiverResponder
 
 	/// <summary>
 	/// Builds chat["channels"] from the most recently queried list, keeping only channels for the
-	/// current language. It needs a prior channel list query.
+	/// current language. Before any channel list query there is nothing to build.
 	/// </summary>
 	void SetChannelList()
 	{
 		List<Channel> channels = this.channels;
+		if(channels == null) return;
 		int cnt = channels.Count;
 		string language = chat["language"].Value;
 		Dictionary<int, Channel> tempList = new Dictionary<int, Channel>();

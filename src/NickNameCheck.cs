@@ -21,7 +21,7 @@ public class NickNameCheck : MonoBehaviour
 		if (regex.IsMatch(s) || s.Contains(" ") || s.Contains("-") || s.Contains("\n"))
 		{
 			// Code 2 means a forbidden symbol, space, hyphen or newline.
-			JsonPlaymaker.SetStringFromKey(null, resultJs, "2");
+			JsonPlaymaker.SetStringFromKey(fsm.Fsm, resultJs, "2");
 			fsm.SendEvent("error");
 			return;
 		}
@@ -29,7 +29,7 @@ public class NickNameCheck : MonoBehaviour
 		// Length is counted in UTF-16 code units, inclusive of both bounds.
 		if(s.Length < stringMin || s.Length > stringMax)
 		{
-			JsonPlaymaker.SetStringFromKey(null, resultJs, "1");
+			JsonPlaymaker.SetStringFromKey(fsm.Fsm, resultJs, "1");
 			fsm.SendEvent("error");
 			return;
 		}
@@ -40,12 +40,12 @@ public class NickNameCheck : MonoBehaviour
 		{
 			if(!temp.Contains(banWord[i].Value)) continue;
 			// Code 4 means a banned word was found in the lowercased name.
-			JsonPlaymaker.SetStringFromKey(null, resultJs, "4");
+			JsonPlaymaker.SetStringFromKey(fsm.Fsm, resultJs, "4");
 			fsm.SendEvent("error");
 			return;
 		}
 
-		JsonPlaymaker.SetStringFromKey(null, resultJs, "0");
+		JsonPlaymaker.SetStringFromKey(fsm.Fsm, resultJs, "0");
 		fsm.SendEvent("ok");
 	}
 }

@@ -22,11 +22,12 @@ public class SA_IdFactory  {
 		}
 	}
 	
+	private static System.Random random = new System.Random();
+
 	public static string RandomString {
 		get {
 			string _chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
-			// Seeded from the clock, so calls in quick succession can return the same string.
-			var random = new System.Random();
+			// One generator for all calls, so calls in quick succession give different strings.
 			string result = new string(Enumerable.Repeat(_chars, 8).Select(s => s[random.Next(s.Length)]).ToArray());
 			return result;
 		}

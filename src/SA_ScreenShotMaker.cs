@@ -30,9 +30,11 @@ public class SA_ScreenShotMaker : SA_Singleton<SA_ScreenShotMaker> {
 		tex.ReadPixels(new Rect(0, 0, width, height), 0, 0);
 		tex.Apply();
 
-		// With no listener, the texture is not handed to any caller.
+		// With no listener, the texture is not handed to any caller and is released.
 		if(OnScreenshotReady != null)
 			OnScreenshotReady(tex);
+		else
+			Destroy(tex);
 	}
 	
 }

@@ -19,8 +19,8 @@ public abstract class SA_Singleton<T> : MonoBehaviour where T : MonoBehaviour {
 	public static T Instance {
 		get {
 
-			// Once any instance is destroyed or the app quits, this stays true, so Instance
-			// returns null from then on, even if a new component is added.
+			// Once the app quits, this stays true, so Instance returns null from then on, even if
+			// a new component is added.
 			if(applicationIsQuitting) {
 				return null;
 			}
@@ -58,12 +58,10 @@ public abstract class SA_Singleton<T> : MonoBehaviour where T : MonoBehaviour {
 
 
 	/// <summary>
-	/// Clears the cache and sets the quitting flag so no late caller recreates the object during
-	/// teardown.
+	/// Clears the cache, so the next Instance finds or creates the object again.
 	/// </summary>
 	protected virtual void OnDestroy() {
 		_instance = null;
-		applicationIsQuitting = true;
 	}
 
 	protected virtual void OnApplicationQuit() {

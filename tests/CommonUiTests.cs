@@ -195,9 +195,14 @@ public class CommonUiTests
 		check.inputObj.GetComponent<UILabel>().text = nick;
 		check.resultJs = "/DB/nick/result";
 
-		check.CheckName((JSONArray)JSONNode.Parse("[\"bad\",\"evil\"]"));
+		JSONArray ban = (JSONArray)JSONNode.Parse("[\"bad\",\"evil\"]");
+		check.CheckName(ban);
 		Assert.Equal(code, Tables.rootJson["nick"]["result"].Value);
 		Assert.Equal(new[] { ev }, pm.Fsm.SentEvents);
+
+		check.resultJs = "/JS/";
+		check.CheckName(ban);
+		Assert.Equal(code, JsonPlaymaker.GetStringFromKey("/JS/", pm.Fsm));
 	}
 
 	[Fact]

@@ -80,8 +80,11 @@ public class SdkWrapperTests
 		World.Fresh();
 		Assert.NotNull(Tables.instance);
 		Tables.rootJson["etc"]["chatLang"]["default"] = JSONNode.Parse("[\"zz\",\"GB\"]");
-		On<JiverCustomUI>(out PlayMakerFSM fsm);
+		JiverCustomUI chat = On<JiverCustomUI>(out PlayMakerFSM fsm);
 		Assert.Equal("zz_", Tables.rootJson["chat"]["language"].Value);
+		JSONNode change = Json("{\"lang\":\"ko\"}");
+		chat.ChangeLanguage(change);
+		Assert.Equal("true", change["channelChange"].Value);
 	}
 
 	[Fact]
@@ -245,5 +248,13 @@ public class SdkWrapperTests
 		Engine.Step();
 		Assert.Equal(Screen.width, shot.width);
 		Assert.Equal(Screen.height, shot.height);
+
+		Object.Destroy(SA_ScreenShotMaker.Instance.gameObject);
+		Engine.Step();
+		shot = null;
+		SA_ScreenShotMaker.Instance.OnScreenshotReady = t => shot = t;
+		SA_ScreenShotMaker.Instance.GetScreenshot();
+		Engine.Step();
+		Assert.NotNull(shot);
 	}
 }
