@@ -55,7 +55,8 @@ public class CardActionTests : TablesWorld
 	[InlineData("", "", "1 0", "2")]
 	[InlineData("0", "", "1", "1")]
 	[InlineData("", "/JS/where", "0", "1")]
-	public void CardListsExcludeFilterSortAndCount(string notInclude, string where, string keys, string count)
+	[InlineData("", "", "1 0", "2", 5)] // maxCount past the list
+	public void CardListsExcludeFilterSortAndCount(string notInclude, string where, string keys, string count, int max = 0)
 	{
 		Put("/JS/where", """{"grade":["2"]}""");
 		Run<FB2Js2CardDisplayArray>(a =>
@@ -63,6 +64,7 @@ public class CardActionTests : TablesWorld
 			a.valueJs = "/DB/user/characters";
 			if (notInclude != "") a.notIncludeJs = notInclude;
 			if (where != "") a.whereJs = where;
+			if (max > 0) a.maxCount = max;
 			a.sortKeyJs = "grade";
 			a.sort = FB2Js2CardDisplayArray.eSort.descending;
 			a.keys = Strs("lv");
@@ -103,6 +105,9 @@ public class CardActionTests : TablesWorld
 		Run<FB2BonusIndex2Key>(a => a.storeKeyJs = "/JS/key");
 		Assert.Equal("/DB/item/item00", S("/JS/key"));
 		Run<FB2BonusIndex2Key>(a => { a.indexJs = "1"; a.storeKeyJs = "/JS/key"; });
+		Assert.Equal("/DB/characters/h01", S("/JS/key"));
+		db.SetData("league/bonusRole/1/where/grade/0", "9"); // no such character
+		Assert.True(Run<FB2BonusIndex2Key>(a => { a.indexJs = "1"; a.storeKeyJs = "/JS/key"; }).Finished);
 		Assert.Equal("/DB/characters/h01", S("/JS/key"));
 		db.SetData("league/tournamentClear", "true");
 		Run<FB2BonusIndex2Key>(a => a.storeKeyJs = "/JS/key");
@@ -188,6 +193,7 @@ public class CardActionTests : TablesWorld
 		Assert.InRange(refresh.store.Value, 60, 61);
 		refresh = Run<FB2RefreshBallTime>(a => { a.nodeJs = "/JS/quest"; a.store = new FsmInt { Value = -1 }; });
 		Assert.Equal(-1, refresh.store.Value);
+		Assert.True(Run<FB2RefreshBallTime>(a => { a.nodeJs = "/JS/none"; a.store = new FsmInt(); }).Finished);
 	}
 
 	[Fact]

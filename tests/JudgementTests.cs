@@ -42,16 +42,19 @@ public class JudgementTests
 		Start(true);
 		FsmEvent foul = new FsmEvent("GAME / FOUL");
 		FB2FlyJudgment fly = Run<FB2FlyJudgment>(a => { a.store = new FsmString("j"); a.sendEventJudgment = foul; a.everyFrame = true; });
-		FB2FlyJudgment far = Run<FB2FlyJudgment>(a => { a.judgmentDistance = 4f; a.store = new FsmString("j"); a.sendEventJudgment = foul; a.everyFrame = true; });
+		FB2FlyJudgment near = Run<FB2FlyJudgment>(a => { a.judgmentDistance = 4f; a.store = new FsmString("j"); a.sendEventJudgment = foul; a.everyFrame = true; });
+		FB2FlyJudgment far = Run<FB2FlyJudgment>(a => { a.judgmentDistance = 10f; a.store = new FsmString("j"); a.sendEventJudgment = foul; a.everyFrame = true; });
 		Assert.Null(fly.Fsm.LastEvent); // no fly ball yet
 		_Ball ball = Pitch("curve", 0.5f);
 		ball.MakeFly(new Vector3(9f, 1f, 3f), Vector3.forward, Vector2.zero, 100f);
 		ball.Fly();
 		fly.OnUpdate();
+		near.OnUpdate();
 		far.OnUpdate();
 		Assert.Equal("foul", fly.store.Value);
 		Assert.Equal("GAME / FOUL", fly.Fsm.LastEvent);
-		Assert.Null(far.Fsm.LastEvent); // 9.5 out, within judgmentDistance squared (16)
+		Assert.Equal("GAME / FOUL", near.Fsm.LastEvent); // 9.5 out, past 4
+		Assert.Null(far.Fsm.LastEvent); // within 10
 	}
 
 	[Fact]

@@ -226,6 +226,10 @@ public class MatchSetupTests
 		Assert.Equal("bat02", store.Value.GetComponent<Character>().batID);
 		MatchWorld.Run<FB2LoadObject>(a => { a.valueType = FB2LoadObject.eFrom.CatcherID; a.valueJs = "c01"; none(a); a.replace = false; });
 		Assert.Equal("shop0", store.Value.GetComponent<Animator>().runtimeAnimatorController.name);
+		MatchWorld.Run<FB2LoadObject>(a => { a.valueType = FB2LoadObject.eFrom.BatKey; a.valueJs = "/DB/user/bats/1"; none(a); a.replace = false; });
+		Assert.Equal("bat02", store.Value.name);
+		MatchWorld.Run<FB2LoadObject>(a => { a.valueType = FB2LoadObject.eFrom.CatcherKey; a.valueJs = "/DB/user/catchers/0"; none(a); a.replace = false; });
+		Assert.Equal("c00", store.Value.GetComponent<Catcher>().id);
 
 		// The user bats: the hitter's bat, then a new bat for the user.
 		FsmGameObject found = MatchWorld.Run<FB2GetGlobalGameObject>(a => { a.target = FB2GetGlobalGameObject.eTarget.hitter; a.type = FB2GetGlobalGameObject.eType.bat; a.store = new FsmGameObject("b"); }).store;

@@ -200,6 +200,9 @@ public class NguiActionTests
 		NguiSetEventIntercept hold = Act<NguiSetEventIntercept>(tutorial, a => { a.targetObject = G(buy.gameObject); a.storeObject = string.Empty; a.nguiEvent = new FsmEvent("next"); a.sendTargetEvent = true; });
 		hold.OnExit();
 		Assert.Null(buy.targetObject);
+		NguiSetEventIntercept none = Act<NguiSetEventIntercept>(tutorial, a => { a.targetObject = G(new GameObject("label")); a.nguiEvent = new FsmEvent("next"); });
+		Assert.True(none.Finished); // no event component
+		none.OnExit();
 	}
 
 	[Fact]
@@ -370,6 +373,8 @@ public class NguiActionTests
 			scroll.OnUpdate();
 		}
 		Assert.Equal(0.3f, view.verticalScrollBar.value, 3);
+		Act<NguiScrollBarPosition>(pm, a => { a.gameObject = Own(view.verticalScrollBar.gameObject); a.setValue = 0.8f; });
+		Assert.Equal(0.8f, view.verticalScrollBar.value, 3);
 	}
 
 	/// <summary>Exp table: level 1 at 100, level 2 at 250, top level 3 at 500.</summary>

@@ -237,6 +237,8 @@ public class TurnProtocolTests
 		Assert.Equal("none", start.Fsm.LastEvent);
 		FB2GetSceneObject scene = Run<FB2GetSceneObject>(a => { a.target = FB2GetSceneObject.eTarget.throwBallObject; a.store = new FsmGameObject("b"); a.everyFrame = true; });
 		Assert.Null(scene.store.Value);
+		foreach (FB2GetSceneObject.eTarget fly in new[] { FB2GetSceneObject.eTarget.flyBall, FB2GetSceneObject.eTarget.flyBallObject })
+			Assert.Null(Run<FB2GetSceneObject>(a => { a.target = fly; a.store = new FsmGameObject("f"); }).store.Value); // no ball in flight
 
 		_Ball ball = Pitch("curve", 0.5f);
 		WaitThrowFixed end = Run<WaitThrowFixed>(a => { a.state = new[] { (int)_Ball.eState.throwEnd }; a.finishEvent = done; });
@@ -332,6 +334,8 @@ public class TurnProtocolTests
 		Assert.Equal(new Color(1f, 0f, 0f, 1f), trail.GetComponent<TrailRenderer>().material.color);
 		Run<SetTrailEnable>(a => { a.gameObject = Owner(trail); a.enable = false; });
 		Assert.False(trail.GetComponent<TrailRenderer>().enabled);
+		Assert.True(Run<SetTrailTime>(a => { a.gameObject = Owner(new GameObject("bare")); a.everyFrame = true; }).Finished); // no renderer
+		Assert.True(Run<SetTrailColor>(a => { a.gameObject = Owner(null); a.everyFrame = true; }).Finished); // no object
 		GameObject fx = new GameObject("fx");
 		fx.AddComponent<ParticleSystem>();
 		Run<SetParticleSystem>(a => { a.gameObject = Owner(fx); a.loop = false; });

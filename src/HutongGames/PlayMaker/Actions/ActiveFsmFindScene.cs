@@ -137,9 +137,11 @@ namespace HutongGames.PlayMaker.Actions
 					}
 				}
 			}
-			// Applied with no IsNone check, unlike ActiveFsm. A None value still assigns its
-			// Value.
-			this.fsmComponent.enabled = this.enable.Value;
+			// A None value leaves enabled unchanged, as in ActiveFsm.
+			if (!this.enable.IsNone)
+			{
+				this.fsmComponent.enabled = this.enable.Value;
+			}
 			// The event is sent after variables and enabled are set. A null or empty name skips
 			// it.
 			if (this.sendEvent != null && !string.IsNullOrEmpty(this.sendEvent.Value))

@@ -44,9 +44,12 @@ namespace HutongGames.PlayMaker.Actions {
 					}
 				}
 
-				// Random.Range with ints excludes the upper bound, so Count 3 yields 0 to 2.
-				string storeKey = string.Format("{0}/{1}", roleObj["key"].Value, keyList[Random.Range(0, keyList.Count)]);
-				JsonPlaymaker.SetStringFromKey(Fsm, storeKeyJs.Value, storeKey);
+				// Random.Range with ints excludes the upper bound, so Count 3 yields 0 to 2. With no
+				// member matching, the store is left unchanged.
+				if(keyList.Count > 0) {
+					string storeKey = string.Format("{0}/{1}", roleObj["key"].Value, keyList[Random.Range(0, keyList.Count)]);
+					JsonPlaymaker.SetStringFromKey(Fsm, storeKeyJs.Value, storeKey);
+				}
 			} else {
 				JsonPlaymaker.SetStringFromKey(Fsm, storeKeyJs.Value, roleObj["key"].Value);
 			}

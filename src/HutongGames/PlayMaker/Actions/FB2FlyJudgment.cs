@@ -33,8 +33,8 @@ namespace HutongGames.PlayMaker.Actions {
 
 		public override void OnEnter() {
 			ballObject = null;
-			// The distance is squared here, yet the check compares plain magnitude against it.
-			// With the default 2 the ball must be 4 units out.
+			// The distance is squared here and compared with the squared magnitude, so with the
+			// default 2 the ball must be 2 units out.
 			judgmentMag = judgmentDistance.Value * judgmentDistance.Value;
 
 			OnUpdate();
@@ -52,7 +52,7 @@ namespace HutongGames.PlayMaker.Actions {
 
 			// 판정을 하기 위한 마그
 			Vector3 pos = ballObject.position;
-			if(pos.magnitude < judgmentMag) {
+			if(pos.sqrMagnitude < judgmentMag) {
 				return;
 			}
 

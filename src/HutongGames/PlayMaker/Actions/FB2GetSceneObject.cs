@@ -49,12 +49,12 @@ namespace HutongGames.PlayMaker.Actions {
 				break;
 
 				case eTarget.flyBall: {
-					send = _Ball.curBall.ballFly.gameObject;
+					if(_Ball.curBall != null) send = _Ball.curBall.ballFly.gameObject;
 				}
 				break;
 
 				case eTarget.flyBallObject: {
-					send = _BallFly.curBallTM.gameObject;
+					if(_BallFly.curBallTM != null) send = _BallFly.curBallTM.gameObject;
 				}
 				break;
 			}

@@ -126,8 +126,8 @@ namespace HutongGames.PlayMaker.Actions
 
 			int cardCounter = 0;
 			// max is an end index, not a count of results, and the loop runs from startIndex to
-			// it. A maxCount larger than the list size reads past the end.
-			int max = maxCount.IsNone? srcList.Count : maxCount.Value;
+			// it. A maxCount larger than the list size stops at the list's end.
+			int max = maxCount.IsNone? srcList.Count : Mathf.Min(maxCount.Value, srcList.Count);
 			for (int i = startIndex.Value; i < max; i++) {
 
 				//除外されていないか

@@ -103,6 +103,13 @@ namespace HutongGames.PlayMaker.Actions
                     created = Character.LoadCharacterFromID(json["id"], batID, null, json);
                     created.GetComponent<Character>().SetController(Athlete.eAthlete.menu);
                     break;
+                case eFrom.BatKey:
+                    created = Character.LoadBat(json["id"], null);
+                    break;
+                case eFrom.CatcherKey:
+                    created = Catcher.LoadCatcherFromID(json["id"], null);
+                    created.GetComponent<Catcher>().SetShopController();
+                    break;
                 case eFrom.CharacterID:
                     created = Character.LoadCharacterFromID(IDstr, null, null, null);
                     created.GetComponent<Character>().SetController(Athlete.eAthlete.menu);
@@ -116,8 +123,7 @@ namespace HutongGames.PlayMaker.Actions
                     break;
             }
 
-            // CharactersKey with a non-object value, or BatKey and CatcherKey, leave created null
-            // here.
+            // CharactersKey with a non-object value leaves created null here.
             Transform createTrans = created.transform;
             createTrans.parent = inst.parent;
             createTrans.position = inst.coor;

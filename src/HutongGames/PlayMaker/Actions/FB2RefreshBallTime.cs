@@ -27,9 +27,8 @@ namespace HutongGames.PlayMaker.Actions
 		public override void OnEnter()
 		{
 			JSONClass node = nodeJs.Value.GetJsonFromKey(Fsm) as JSONClass;
-			// store is left unchanged when the counter is absent. A node that is not a JSON object
-			// makes node null here.
-			if (node.ContainsKey("ballTimeCounter")) {
+			// store is left unchanged when the counter is absent or the node is not a JSON object.
+			if (node != null && node.ContainsKey("ballTimeCounter")) {
 				int counter = node["ballTimeCounter"].AsInt;
 				store.Value = (int)TimeSpan.FromTicks(GetTimeForTotalSecond.GetCurrentTimeTick()).TotalSeconds - counter;
 			}

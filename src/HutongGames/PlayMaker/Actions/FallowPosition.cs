@@ -166,7 +166,7 @@ namespace HutongGames.PlayMaker.Actions
 				{
 					// Carrying the overshoot keeps both time modes in step after wrapping.
 					currentTime -= endTime;
-					startTime = FsmTime.RealtimeSinceStartup - currentTime;
+					startTime = FsmTime.RealtimeSinceStartup - currentTime * duration.Value;
 				}
 				else if (finishEvent != null)
 				{

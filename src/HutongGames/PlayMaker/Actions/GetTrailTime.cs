@@ -30,11 +30,16 @@ namespace HutongGames.PlayMaker.Actions
 		public override void OnEnter()
 		{	
 			var go = base.Fsm.GetOwnerDefaultTarget(gameObject);
-			if(!go)
+			if(!go) {
+				Finish();
 				return;
+			}
 			
-			// With no TrailRenderer here, the read in OnUpdate fails on null.
 			tr = go.GetComponent<TrailRenderer>();
+			if(!tr) {
+				Finish();
+				return;
+			}
 			
 			OnUpdate();
 			

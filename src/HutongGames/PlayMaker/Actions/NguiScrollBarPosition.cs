@@ -48,9 +48,9 @@ namespace HutongGames.PlayMaker.Actions
 
 		public override void OnUpdate()
 		{
-			// setValue is a rate per second, not a position: it is scaled by frame time and added,
-			// so 0.5 moves the bar by half its range over one second of every-frame updates.
-			uiBar.value += setValue.Value * Time.deltaTime;
+			// With everyFrame, setValue is a rate per second: it is scaled by frame time and added,
+			// so 0.5 moves the bar by half its range over one second. Without it, it is the position.
+			uiBar.value = everyFrame ? uiBar.value + setValue.Value * Time.deltaTime : setValue.Value;
 			// Pushes the new value to the bar's visuals at once instead of waiting for NGUI's own
 			// update.
 			uiBar.ForceUpdate();

@@ -23,9 +23,10 @@ namespace HutongGames.PlayMaker.Actions
 
 		public override void OnEnter()
 		{
-			if (targetObject.Value)
+			// A target without the event component, or none, intercepts nothing.
+			ev = targetObject.Value ? targetObject.Value.GetComponent<NGuiPlaymakerEvent>() : null;
+			if (ev)
 			{
-				ev = targetObject.Value.GetComponent<NGuiPlaymakerEvent>();
 				// The event's earlier routing is saved so that leaving the state restores it.
 				backup = new NguiSetEventTarget.NguiEvent(ev);
 				ev.targetObject = this.Owner;

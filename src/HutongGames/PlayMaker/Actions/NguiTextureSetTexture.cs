@@ -17,7 +17,8 @@ namespace HutongGames.PlayMaker.Actions
 
         private UITexture _tex;
         /// <summary>
-        /// Holds the last key loaded, so a texture is fetched only when the key changes.
+        /// Holds the last key loaded since the state was entered, so a texture is fetched only when
+        /// the key changes.
         /// </summary>
         string oldTex = string.Empty;
         public override void Reset()
@@ -29,6 +30,7 @@ namespace HutongGames.PlayMaker.Actions
 
         public override void OnEnter()
         {
+            oldTex = string.Empty;
             GameObject go = Fsm.GetOwnerDefaultTarget(gameObject);
             if (go == null)
             {

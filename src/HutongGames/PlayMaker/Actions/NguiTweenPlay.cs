@@ -45,8 +45,12 @@ namespace HutongGames.PlayMaker.Actions
         {
             IsFinish = false;
             GameObject go = Fsm.GetOwnerDefaultTarget(gameObject);
-            // With no target object or no matching tween the action neither finishes nor waits.
-            if (go == null) return;
+            // With no target object or no matching tween the action finishes without waiting.
+            if (go == null)
+            {
+                Finish();
+                return;
+            }
             UITweener tw = null;
 
             // The behaviour string is resolved with Type.GetType, so the type must be found by
@@ -58,7 +62,10 @@ namespace HutongGames.PlayMaker.Actions
                 break;
             }
             if (tw == null)
+            {
+                Finish();
                 return;
+            }
 
             if (resetToBeginning.Value)
                 tw.ResetToBeginning();

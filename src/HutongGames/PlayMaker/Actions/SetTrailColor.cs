@@ -29,11 +29,16 @@ namespace HutongGames.PlayMaker.Actions
 			GameObject go = Fsm.GetOwnerDefaultTarget(gameObject);
 			if (!go)
 			{
+				this.Finish();
 				return;
 			}
-            // Cached here so OnUpdate can reuse it. If the target is missing, the return above
-            // leaves it unset, and OnUpdate then needs an assigned renderer.
+            // Cached here so OnUpdate can reuse it. Without a renderer the action finishes.
             this.tr  = go.GetComponent<TrailRenderer>();
+            if (!this.tr)
+            {
+                this.Finish();
+                return;
+            }
             this.OnUpdate();
             if (!this.everyFrame) {
                 this.Finish();

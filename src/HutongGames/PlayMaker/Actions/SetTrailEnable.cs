@@ -24,14 +24,17 @@ namespace HutongGames.PlayMaker.Actions
 		public override void OnEnter()
 		{
 			GameObject go = Fsm.GetOwnerDefaultTarget(this.gameObject);
-			// A missing target returns without Finish, which leaves the action active.
 			if (!go)
 			{
+				this.Finish();
 				return;
 			}
-            // GetComponent is not null-checked here, so the target must carry a TrailRenderer.
+            // A target without a TrailRenderer is left as it is.
             this.tr  = go.GetComponent<TrailRenderer>();
-            this.tr.enabled = enable.Value;
+            if (this.tr)
+            {
+                this.tr.enabled = enable.Value;
+            }
             this.Finish();
         }
     }

@@ -29,11 +29,17 @@ namespace HutongGames.PlayMaker.Actions
 			GameObject go = Fsm.GetOwnerDefaultTarget(this.gameObject);
 			if (!go)
 			{
+				this.Finish();
 				return;
 			}
             // The renderer is cached for OnUpdate. With everyFrame set, the trail time is
             // reapplied every frame.
             this.tr  = go.GetComponent<TrailRenderer>();
+            if (!this.tr)
+            {
+                this.Finish();
+                return;
+            }
             this.OnUpdate();
             if (!this.everyFrame) {
                 this.Finish();
