@@ -165,6 +165,8 @@ public class CardActionTests : TablesWorld
 		Assert.Equal("False", S("/JS/complete"));
 		Assert.Equal("True", S("/JS/progress"));
 		Assert.Equal("2/3", S("/JS/text"));
+		Run<JsProgressFromArray>(a => a.jsCount = "/DB/none");
+		Assert.Equal("True", S("/JS/complete"));
 		JsonPlaymaker.SetStringFromKey(pm.Fsm, "/JS/count", "2");
 		Run<JsProgressFromArray>(a => a.storeProgressJs = "/JS/text2");
 		Assert.Equal("True", S("/JS/complete"));

@@ -38,6 +38,8 @@ public class JsonActionTests : TablesWorld
 		Assert.Equal("k2", S("/JS/k"));
 		Run<JsGetIndexFromKey>(a => { a.jsValue = "/JS/v/obj"; a.jsKey = "k1"; a.storeJs = "/JS/k"; });
 		Assert.Equal("1", S("/JS/k"));
+		Run<JsGetIndexFromKey>(a => { a.jsValue = "/JS/v/obj"; a.jsKey = "zz"; a.storeJs = "/JS/k"; });
+		Assert.Equal("-1", S("/JS/k"));
 		Run<JsGetChildCount>(a => { a.jsValue = "/JS/v/obj"; a.storeJs = "/JS/n"; });
 		Assert.Equal("3", S("/JS/n"));
 		Run<JsGetChildCount>(a => { a.jsValue = "/DB/none"; a.storeJs = "/JS/n"; });
@@ -127,6 +129,8 @@ public class JsonActionTests : TablesWorld
 	[InlineData(JsOperation.varType.Int, JsOperation.Operation.Add, "7", "5", "12")]
 	[InlineData(JsOperation.varType.Int, JsOperation.Operation.Divide, "7", "2", "3")]
 	[InlineData(JsOperation.varType.Int, JsOperation.Operation.Remainder, "7", "4", "3")]
+	[InlineData(JsOperation.varType.Int, JsOperation.Operation.Divide, "7", "0", "0")]
+	[InlineData(JsOperation.varType.Int, JsOperation.Operation.Remainder, "7", "0", "0")]
 	[InlineData(JsOperation.varType.Int, JsOperation.Operation.Add, "2.5", "1", "3")]
 	[InlineData(JsOperation.varType.Int, JsOperation.Operation.Max, "-2", "", "0")]
 	[InlineData(JsOperation.varType.Float, JsOperation.Operation.Multiply, "1.5", "/DB/user/gold", "1500")]
@@ -286,6 +290,7 @@ public class JsonActionTests : TablesWorld
 		Put("/JS/fr", """{"a":{"sendTime":"30"},"b":{"recvPoint":"true","lastConnectCounter":"9"},"c":{"sendTime":"0","lastConnectCounter":"2"},"d":{"sendTime":"10"}}""");
 		Run<JsFriendSort>(a => a.nodeJs = "/JS/fr");
 		Assert.Equal("b c d a", Keys("/JS/fr"));
+		Assert.True(Run<JsFriendSort>(a => a.nodeJs = "/DB/none").Finished);
 	}
 
 	[Fact]
@@ -298,6 +303,7 @@ public class JsonActionTests : TablesWorld
 		Run<JsDelFromKey>(a => { a.jsNode = "/JS/d"; a.keyJs = "c"; });
 		Run<JsDelFromKey>(a => { a.jsNode = "/JS/none"; a.keyJs = "c"; });
 		Run<JsDelFromKeyArray>(a => { a.jsNode = "/JS/d"; a.arrayJs = "/JS/keys"; });
+		Assert.True(Run<JsDelFromKeyArray>(a => { a.jsNode = "/JS/d"; a.arrayJs = "/DB/none"; }).Finished);
 		Assert.Equal("y", Keys("/JS/d"));
 		Run<JsDel>(a => a.jsValue = "/DB/user/catchers/0");
 		Assert.Equal(0, db.GetData("user/catchers").Count);
@@ -311,6 +317,9 @@ public class JsonActionTests : TablesWorld
 		Put("/JS/empty", "{}");
 		Run<JsReplaceJs>(a => { a.jsValue = "/JS/from"; a.storeJs = "/JS/empty"; });
 		Assert.Equal("""{"a":"1","o":{"x":"2"},"arr":["n"]}""", J("/JS/empty").ToString());
+		Put("/JS/flat", """{"o":"0"}""");
+		Run<JsReplaceJs>(a => { a.jsValue = "/JS/from"; a.storeJs = "/JS/flat"; });
+		Assert.Equal("""{"o":{"x":"2"},"a":"1","arr":["n"]}""", J("/JS/flat").ToString());
 		Run<JsReplaceJs>(a => { a.jsValue = "/JS/to"; a.storeJs = "/DB/copy"; });
 		Assert.Null(db.GetData("copy"));
 		Run<JsReplaceJs>(a => { a.jsValue = "/JS/from/o"; a.storeJs = "/DB/copy"; a.isNullNewStore = true; });

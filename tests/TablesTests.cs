@@ -248,6 +248,8 @@ public class TablesTests : TablesWorld
 		Run<JsExpTable>(a => { a.jsExp = "175"; a.jsExpTable = "/DB/upgrade/characters"; a.storeCurrentExp = "/JS/cur"; a.storeMaxExp = "/JS/max"; });
 		Assert.Equal("75", S("/JS/cur"));
 		Assert.Equal("150", S("/JS/max"));
+		Run<JsExpTable>(a => { a.jsExp = "175"; a.jsCurrentExp = "300"; a.jsExpTable = "/DB/upgrade/characters"; a.storeCurrentExp = "/JS/cur"; a.storeMaxExp = "/JS/max"; });
+		Assert.Equal("50 200", S("/JS/cur") + " " + S("/JS/max"));
 		Run<JsExpTable>(a => { a.jsExp = "175"; a.jsExpTable = "/DB/upgrade/characters"; a.isTotalExp = true; a.storeCurrentExp = "/JS/cur"; a.storeMaxExp = "/JS/max"; });
 		Assert.Equal("175", S("/JS/cur"));
 		Assert.Equal("700", S("/JS/max"));
@@ -291,6 +293,8 @@ public class TablesTests : TablesWorld
 		Assert.Equal("""[{"n":"5"},{"n":"9"}]""", J("/JS/big").ToString());
 		Run<JsQuery>(a => { a.jsNode = "/DB/user/item"; a.keyJs = ""; a.valueJs = "true"; a.storeArrayJs = "/JS/on"; });
 		Assert.Equal(2, J("/JS/on").Count);
+		Run<JsQuery>(a => { a.jsNode = "/DB/none"; a.keyJs = ""; a.valueJs = "true"; a.storeArrayJs = "/JS/on"; });
+		Assert.Equal(0, J("/JS/on").Count);
 
 		Run<JsFindKey>(a => { a.jsNode = "/DB/user"; a.valueJs = "gold"; a.storeJs = "/JS/has"; a.isFind = E("find"); a.isNotFind = E("miss"); });
 		Assert.Equal("find", Sent);

@@ -41,10 +41,10 @@ namespace HutongGames.PlayMaker.Actions
 
 			int index = array.FindString(JsonPlaymaker.GetStringFromKey(valueJs.Value, this.Fsm));
 
-			Fsm.Event(index == -1 ? isNotFind : isFind);
-			// Stores -1 when the value is not found; the event is sent before the index is
-			// written.
+			// Stores -1 when the value is not found; the index is written before the event is
+			// sent, so the state the event leads to reads it.
 			JsonPlaymaker.SetStringFromKey(this.Fsm, storeIndexJs.Value, index.ToString());
+			Fsm.Event(index == -1 ? isNotFind : isFind);
 
 			Finish();
 		}

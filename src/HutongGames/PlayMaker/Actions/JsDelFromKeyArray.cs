@@ -22,6 +22,12 @@ namespace HutongGames.PlayMaker.Actions
 		{
 			JSONNode node = JsonPlaymaker.GetJsonFromKey(jsNode.Value, Fsm);
 			JSONNode array = JsonPlaymaker.GetJsonFromKey(arrayJs.Value, Fsm);
+			// A missing node or key array leaves nothing to remove.
+			if (node == null || array == null)
+			{
+				Finish();
+				return;
+			}
 			
 			// Each child's value of the array node is taken as a key name and removed from the
 			// target node.

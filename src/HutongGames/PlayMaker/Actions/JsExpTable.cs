@@ -60,7 +60,7 @@ namespace HutongGames.PlayMaker.Actions
 				int top = (current_Lv == 0) ? 0 : exptable[(current_Lv - 1).ToString()].AsInt;
 				int bottom = exptable[current_Lv.ToString()].AsInt - top;
 				
-				JsonPlaymaker.SetStringFromKey(Fsm, storeCurrentExp.Value, (exp - top).ToString());
+				JsonPlaymaker.SetStringFromKey(Fsm, storeCurrentExp.Value, (current_exp - top).ToString());
 				JsonPlaymaker.SetStringFromKey(Fsm, storeMaxExp.Value, bottom.ToString());
 			}
 			

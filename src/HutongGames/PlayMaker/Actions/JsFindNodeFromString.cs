@@ -39,7 +39,12 @@ namespace HutongGames.PlayMaker.Actions
 			{
 				array = new JSONArray();	
 			}
-			JSONClass node = JsonPlaymaker.GetJsonFromKey(nodeJs.Value, Fsm).AsObject;
+			// A missing or non-object node has no entries, so nothing is added.
+			JSONClass node = JsonPlaymaker.GetJsonFromKey(nodeJs.Value, Fsm) as JSONClass;
+			if (node == null)
+			{
+				node = new JSONClass();
+			}
 			
 			// Only object entries are checked; the entry's key, not its content, is collected.
 			foreach (KeyValuePair<string, JSONNode> cur in node.Dict)

@@ -46,6 +46,12 @@ namespace HutongGames.PlayMaker.Actions
 
 			DMSimpleJSON.JSONNode jFriends = JsonPlaymaker.GetJsonFromKey(nodeJs.Value, Fsm);
 			string sKey = JsonPlaymaker.GetStringFromKey(keyJs.Value, Fsm);
+			// A missing node has nothing to sort.
+			if(jFriends == null)
+			{
+				Finish();
+				return;
+			}
 			
 			int tempMulti = 0;
 			// The object form sorts by the sKey value but puts entries with a zero or missing send

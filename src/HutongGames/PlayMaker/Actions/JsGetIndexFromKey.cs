@@ -34,14 +34,15 @@ namespace HutongGames.PlayMaker.Actions
 			}
 			
 			int valueI = -1;
-			// Returns the key's zero-based position. If the key is not found, the result is
-			// Count-1, the same as a match on the last key, and an empty node yields -1.
+			// Returns the key's zero-based position, or -1 when the node lacks the key.
 			foreach (System.Collections.Generic.KeyValuePair<string, DMSimpleJSON.JSONNode> obj in jTemp.AsObject.Dict)
 			{
 				valueI++;
 				if(obj.Key == keyfind)
 					break;
 			}
+			if (!jTemp.AsObject.ContainsKey(keyfind))
+				valueI = -1;
 			
 			if(!string.IsNullOrEmpty(storeJs.Value))
 			{

@@ -151,9 +151,9 @@ namespace HutongGames.PlayMaker.Actions
                                 int1 = int1 * int2;
                                 break;
                             case Operation.Divide:      // /
-                                // Integer division and remainder truncate toward zero and throw
-                                // when the divisor is 0.
-                                int1 = int1 / int2;
+                                // Integer division and remainder truncate toward zero; a divisor
+                                // of 0 gives 0.
+                                int1 = int2 == 0 ? 0 : int1 / int2;
                                 break;
                             case Operation.Min:         // Min
                                 int1 = Mathf.Min(int1, int2);
@@ -162,7 +162,7 @@ namespace HutongGames.PlayMaker.Actions
                                 int1 = Mathf.Max(int1, int2);
                                 break;
                             case Operation.Remainder:    // %
-                                int1 = int1 % int2;
+                                int1 = int2 == 0 ? 0 : int1 % int2;
                                 break;
                         }
                     }

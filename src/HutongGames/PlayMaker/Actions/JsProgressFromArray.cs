@@ -36,7 +36,9 @@ namespace HutongGames.PlayMaker.Actions
         public override void OnEnter()
         {
             int     var     = 0;
-            int     count   = JsonPlaymaker.GetJsonFromKey( jsCount.Value, Fsm ).AsInt;
+            JSONNode    countNode   = JsonPlaymaker.GetJsonFromKey( jsCount.Value, Fsm );
+            // A missing count node counts as a target of 0, as a missing array counts as empty.
+            int     count   = countNode == null ? 0 : countNode.AsInt;
 
             JSONArray   array       = JsonPlaymaker.GetJsonFromKey( jsBoolArray.Value, Fsm ) as JSONArray;
             // A missing node or a non-array node counts as empty, so the count is 0.

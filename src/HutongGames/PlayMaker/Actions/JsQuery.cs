@@ -52,8 +52,10 @@ namespace HutongGames.PlayMaker.Actions
             // applies on both sides of the compare.
             object value = DMData.String2Object(JsonPlaymaker.GetStringFromKey(valueJs.Value, Fsm));
 
-            // Any node that is not an array goes through AsObject, so the node must be an object
-            // or this branch has nothing to iterate.
+            // Any node that is not an array goes through AsObject; a missing node or a plain value
+            // has nothing to match, so it is taken as an empty object and the result is empty.
+            if (!(node is JSONArray) && !(node is JSONClass))
+                node = new JSONClass();
             if (node.GetType() == typeof(JSONArray))
             {
                 int count = node.Count;

@@ -62,12 +62,13 @@ namespace HutongGames.PlayMaker.Actions
         }
 
         /// <summary>
-        /// Nested objects are merged key by key; every other value, arrays included, replaces the
-        /// target entry outright.
+        /// Nested objects are merged key by key into the target's object under the same key (one is
+        /// made where the key is missing); every other value, arrays included, and an object whose
+        /// target entry is a plain value or an array, replaces the target entry outright.
         /// </summary>
         public void Replace( JSONClass from, JSONClass to ) {
             foreach( var pair in from.Dict ) {
-                if( pair.Value.GetType() == typeof(JSONClass) ) {
+                if( pair.Value.GetType() == typeof(JSONClass) && to[pair.Key].AsObject != null ) {
                     Replace( pair.Value.AsObject, to[pair.Key].AsObject );
                     continue;
                 }

@@ -856,7 +856,7 @@ namespace HutongGames.PlayMaker.Actions {
             jsNode = "/DB/";
             valueKey = "timeCount";
             formatJs0 = "{0}day {1}hours {2}min {3}second";
-            formatJs1 = "{0:00}:{1:00}{2:00}";
+            formatJs1 = "{0:00}:{1:00}:{2:00}";
             formatJs2 = "{0:00}:{1:00}";
             formatJs3 = "{0:00}";
             storeKey = "timeStr";
